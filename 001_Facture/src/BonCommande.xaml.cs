@@ -489,7 +489,7 @@ namespace Facture_
                 // ContainerFromItem gives null for a row with no generated container, such as one
                 // scrolled away under virtualization. Reading rw.Item then throws, and the catch
                 // leaves the cell unchanged.
-                Microsoft.Windows.Controls.DataGridRow rw = (Microsoft.Windows.Controls.DataGridRow)(dGItems.ItemContainerGenerator.ContainerFromItem(dGItems.Items[row]));
+                System.Windows.Controls.DataGridRow rw = (System.Windows.Controls.DataGridRow)(dGItems.ItemContainerGenerator.ContainerFromItem(dGItems.Items[row]));
                 DataRowView dt = (DataRowView)rw.Item;
                 // The column index is the position in the tb_LigneBonCmd table as loaded by select
                 // *. The callers' indexes 0, 3, 4 and 5 therefore follow that table's column
@@ -537,7 +537,7 @@ namespace Facture_
                     QntC = row["QuantiteArticle"].ToString();
                     Prix = row["PrixAccord"].ToString();
 
-                    Microsoft.Windows.Controls.DataGridRow r = (Microsoft.Windows.Controls.DataGridRow)(dGItems.ItemContainerGenerator.ContainerFromItem(row));
+                    System.Windows.Controls.DataGridRow r = (System.Windows.Controls.DataGridRow)(dGItems.ItemContainerGenerator.ContainerFromItem(row));
                     le_row = dGItems.ItemContainerGenerator.IndexFromContainer(r);
                     indexLigne = le_row;
                     break;
@@ -1027,7 +1027,7 @@ namespace Facture_
                 // test relies on the columns being generated with the table's column names.
                 _indexAjout = dGItems.SelectedIndex + 1;
                 _indexAjout = (_indexAjout == 0) ? 1 : _indexAjout;
-                Microsoft.Windows.Controls.DataGridCellInfo cellier = new Microsoft.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
+                System.Windows.Controls.DataGridCellInfo cellier = new System.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
                 dGItems.CurrentCell = cellier;
                 dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
 

@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.Data.OleDb;
 using System.Data;
 
-using XL= Microsoft.Office.Interop.Excel ;
 using System.Windows.Threading;
 using System.Windows.Xps;
 using System.Printing;

@@ -9,11 +9,9 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls;
-using Excel = Microsoft.Office.Interop.Excel;
-using DataGrid = Microsoft.Windows.Controls.DataGrid;
-using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
-using DataGridCellInfo = Microsoft.Windows.Controls.DataGridCellInfo;
+using DataGrid = System.Windows.Controls.DataGrid;
+using DataGridRow = System.Windows.Controls.DataGridRow;
+using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;
 
 namespace Facture_
 {

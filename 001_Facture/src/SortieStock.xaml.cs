@@ -8,9 +8,8 @@ using System.Data.OleDb;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Documents;
-using Microsoft.Windows.Controls;
-using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
-using DataGridCellInfo = Microsoft.Windows.Controls.DataGridCellInfo;
+using DataGridRow = System.Windows.Controls.DataGridRow;
+using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;
 
 namespace Facture_
 {

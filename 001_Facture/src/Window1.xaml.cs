@@ -2468,7 +2468,7 @@ namespace Facture_
                     nomA = mesArt["NomArticle"].ToString();                    
                     rmA = mesArt["RemiseArticle"].ToString();
                     qtC = mesArt["QuantiteCmdArticle"].ToString();
-                    Microsoft.Windows.Controls.DataGridRow leG = ((Microsoft.Windows.Controls.DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(mesArt));
+                    System.Windows.Controls.DataGridRow leG = ((System.Windows.Controls.DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(mesArt));
                     row = dGItems.ItemContainerGenerator.IndexFromContainer(leG);
                     indexLigne = row;
                     break;
@@ -3294,7 +3294,7 @@ namespace Facture_
                 {
                     _indexAjout = dGItems.SelectedIndex+1;
                     _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
-                    Microsoft.Windows.Controls.DataGridCellInfo lastC = new Microsoft.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
+                    System.Windows.Controls.DataGridCellInfo lastC = new System.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
                     dGItems.CurrentCell = lastC;
                     dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
                 }
@@ -3465,7 +3465,7 @@ namespace Facture_
 
             // The row needs a generated container; a row with none, such as one not realised on
             // screen, makes this throw. The column is addressed by position in the DataRowView.
-            Microsoft.Windows.Controls.DataGridRow dgr = (Microsoft.Windows.Controls.DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(dGItems.Items[row]);
+            System.Windows.Controls.DataGridRow dgr = (System.Windows.Controls.DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(dGItems.Items[row]);
             DataRowView drv = (DataRowView)dgr.Item;
             drv[col] = valeur;
         }
