@@ -61,6 +61,7 @@ namespace Facture_
             btNouvelArrivage.IsEnabled = false;
             btModifArrivage.IsEnabled = false;
             btAjoutFournisseur.IsEnabled = false;
+            btProduit.IsEnabled = false;
             _larechage = 100;
         }
         #endregion

@@ -152,10 +152,9 @@ namespace Facture_
                 if (_NomLicence.StartsWith("Licence"))
                 {
                     // Keeps the text after the first '|', e.g. "Licence|Nom" becomes "Nom". With
-                    // no '|', IndexOf gives -1 and the whole text is kept. _NomLicence is
-                    // overwritten, so a later call sees the shortened name.
-                    _NomLicence = _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
-                    _theLicence = "Utilisation strictement réservée à" + _NomLicence;
+                    // no '|', IndexOf gives -1 and the whole text is kept. _NomLicence keeps the
+                    // full name.
+                    _theLicence = "Utilisation strictement réservée à" + _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
                 }
                 else
                 {

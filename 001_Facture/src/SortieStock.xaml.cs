@@ -99,6 +99,7 @@ namespace Facture_
             btNouvelleSortie.IsEnabled = false;
             btModifSortie.IsEnabled = false;
             btAjoutAcquereur.IsEnabled = false;
+            btProduit.IsEnabled = false;
             _larechage = 100;
         }
 
@@ -146,8 +147,7 @@ namespace Facture_
 
                 if (_NomLicence.StartsWith("Licence"))
                 {
-                    _NomLicence = _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
-                    _theLicence = "Utilisation strictement réservée à" + _NomLicence;
+                    _theLicence = "Utilisation strictement réservée à" + _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
                 }
                 else
                 {
@@ -212,8 +212,6 @@ namespace Facture_
                 mesP = dsSortie.Tables["tb_P"];
                 Conn.Close();
 
-                wpParam.DataContext = mesParam;
-                wpConfig.DataContext = maConfig;
                 cbAcquereur.ItemsSource = mesAcquereur.AsDataView();
 
                 _iterEcheance = mesP.AsEnumerable().Select((_mP) => { return _mP; }).Count();
@@ -240,7 +238,10 @@ namespace Facture_
                 {
                     _Pasdedans = false;
                 }
-                
+                // LieParam runs as soon as wpParam is bound: it reads the credit and licence name
+                // set above.
+                wpConfig.DataContext = maConfig;
+                wpParam.DataContext = mesParam;
             }
             catch (Exception)
             {

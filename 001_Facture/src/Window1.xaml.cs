@@ -228,11 +228,10 @@ namespace Facture_
 
 
                 // A licence name of the form "Licence…|holder" prints only the text after the
-                // first '|'.
+                // first '|'; _NomLicence keeps the full name for the windows opened from here.
                 if (_NomLicence.StartsWith("Licence"))
                 {
-                    _NomLicence = _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
-                _theLicence = "Utilisation strictement réservée à"+ _NomLicence;
+                _theLicence = "Utilisation strictement réservée à"+ _NomLicence.Substring(_NomLicence.IndexOf('|') + 1);
                 }
                 else
                 {
@@ -315,10 +314,6 @@ namespace Facture_
 
                 Conn.Close();
 
-                wpParam.DataContext = mesParam;
-                wpConfig.DataContext = maConfig;
-
-
                 cbClient.ItemsSource = mesClients.AsDataView();
 
                 // More than 12 rows in tb_P set the credit to 0.
@@ -344,6 +339,10 @@ namespace Facture_
                 {
                     _Pasdedans = false;
                 }
+                // LieParam runs as soon as wpParam is bound: it reads the wpConfig boxes and the
+                // credit and licence name set above.
+                wpConfig.DataContext = maConfig;
+                wpParam.DataContext = mesParam;
             }
             catch (Exception)
             {
