@@ -957,6 +957,18 @@ namespace Facture_
 
         private void btImprimer_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                PrintDialog pd = new PrintDialog();
+                if (pd.ShowDialog() == true)
+                {
+                    pd.PrintVisual(this, "Impression consigne " + tbNumeroConsigne.Text);
+                }
+            }
+            catch (Exception _err)
+            {
+                MessageBox.Show(_err.Message, "Facture+ : Impression", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
     }
 }
