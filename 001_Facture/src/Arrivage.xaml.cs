@@ -318,6 +318,8 @@ namespace Facture_
                 tbNumeroReference.Focus();
 
                 dpDateArrivage.SelectedDate = DateTime.Today;
+                cbFournisseur.ItemsSource = mesFournisseurs.AsDataView();
+                cbFournisseur.DisplayMemberPath = "Fournisseur";
                 cbFournisseur.SelectedIndex = 0;
 
                 dGItems.ItemsSource = newLotArrivage.AsDataView();
@@ -366,6 +368,7 @@ namespace Facture_
                 MyAdapter.Fill(dsArrivage, "_tampon");
                 updateTampon = dsArrivage.Tables["_tampon"];
 
+                if (dsArrivage.Tables.Contains("_Modifarr")) dsArrivage.Tables["_Modifarr"].Clear();
                 MyAdapter.SelectCommand = new OleDbCommand(requetSql_3, Conn);
                 MyAdapter.Fill(dsArrivage, "_Modifarr");
 
@@ -811,6 +814,7 @@ namespace Facture_
 
                 dGItems.ItemsSource = mesLotsArr.AsDataView();
                 dGItems.IsReadOnly = true;
+                _numReference = "";
 
                 // When no lot is found, the upper-cased number is left in the reference box, ready
                 // to be used for a new arrival.

@@ -441,6 +441,7 @@ namespace Facture_
                 MyAdapter.Fill(dsBonCmd, "_tampon");
                 updateTampon = dsBonCmd.Tables["_tampon"];
 
+                if (dsBonCmd.Tables.Contains("_Modifarr")) dsBonCmd.Tables["_Modifarr"].Clear();
                 MyAdapter.SelectCommand = new OleDbCommand(_reqBonCmdMod, Conn);
                 MyAdapter.SelectCommand.Parameters.AddWithValue("NumeroBonCmd", _numReference);
                 MyAdapter.Fill(dsBonCmd, "_Modifarr");
@@ -859,6 +860,7 @@ namespace Facture_
                 var myLigneFact = from mlA in  mesLigneBonCmd.AsEnumerable() where mlA.Field<string>("NumeroBonCmd") == numRef select mlA;
                 dGItems.ItemsSource = myLigneFact.AsDataView();
                 dGItems.IsReadOnly = true;
+                _numReference = "";
                 // Printing builds from newLigneBonCmd, the lines opened for editing, not from the
                 // lines shown here. It therefore stays off until the order is opened with
                 // Modifier.

@@ -460,7 +460,6 @@ namespace Facture_
                     strUpdate = "";
                 }
 
-                MyAdapter.SelectCommand = new OleDbCommand(strUpdate, Conn);
                 OleDbCommand cmd = new OleDbCommand(strUpdate, Conn, trans);
                 cmd.Parameters.AddRange(lesParametres.ToArray());
                 cmd.ExecuteNonQuery();

@@ -486,6 +486,7 @@ namespace Facture_
                 cbClient.ItemsSource = _rech.AsDataView<DataRow>();
                 dGItems.ItemsSource = _rech.AsDataView<DataRow>();
                 dGItems.IsReadOnly = true;
+                _numReference = "";
 
                 // When nothing matches, the searched number stays in the box so it can be used for
                 // a new deposit.

@@ -415,6 +415,7 @@ namespace Facture_
                 MyAdapter.SelectCommand = new OleDbCommand(cmda, Conn);
                 MyAdapter.Fill(dsSortie, "_tampon");
                 updateTampon = dsSortie.Tables["_tampon"];
+                if (dsSortie.Tables.Contains("_ModifSrt")) dsSortie.Tables["_ModifSrt"].Clear();
                 MyAdapter.SelectCommand = new OleDbCommand(cmdS, Conn);
                 MyAdapter.Fill(dsSortie, "_ModifSrt");
 

@@ -622,11 +622,11 @@ namespace Facture_
                 // 12.5 gives 12. With decimals the integer part is truncated and the fraction is
                 // spelled separately.
                 long leMntEntier = (_decimal <= 0) ? Convert.ToInt64(Math.Round(lemntant)) : (long)lemntant;
-                // The fraction is scaled by 10^_decimal and cut to an integer. For 1234.5 with two
-                // decimals that is 123450 − 123400 = 50. A fraction of 0.05 gives 5 and reads
+                // The fraction is scaled by 10^_decimal and rounded to an integer. For 1234.5 with
+                // two decimals that is 123450 − 123400 = 50. A fraction of 0.05 gives 5 and reads
                 // "virgule cinq".
                 double leReste = ((lemntant * Math.Pow(10, _decimal)) - (leMntEntier * Math.Pow(10, _decimal)));
-                int leReste1 = (int)leReste;
+                int leReste1 = (int)Math.Round(leReste);
                 string montantCfv = leReste1 > 0 && _decimal > 0 ? " virgule " + MontantLettre(leReste1.ToString()) : "";
                 string montantC = MontantLettre(leMntEntier.ToString());
                 // An integer part of 0 spells as empty, so "zero " takes its place.
@@ -821,11 +821,11 @@ namespace Facture_
                                                             Paquet6 = Paquet6;
                                                             if (iBillet > 6)
                                                             {
-                                                                Paquet6 = Paquet6;
+                                                                Paquet7 = Paquet7;
                                                             }
                                                             else
                                                             {
-                                                                Paquet6 = "05.jpg";
+                                                                Paquet7 = "05.jpg";
                                                             }
                                                         }
                                                         else
@@ -2309,6 +2309,7 @@ namespace Facture_
                 MyAdapter.Fill(dsFacturation, "_tampon");
                 updateTampon = dsFacturation.Tables["_tampon"];
 
+                if (dsFacturation.Tables.Contains("_ModifFrt")) dsFacturation.Tables["_ModifFrt"].Clear();
                 MyAdapter.SelectCommand = new OleDbCommand(sQlModifFacture, Conn);
                 MyAdapter.SelectCommand.Parameters.AddWithValue("?", _numReference);
                 MyAdapter.Fill(dsFacturation,"_ModifFrt");
@@ -2413,7 +2414,7 @@ namespace Facture_
                 tbTotalHT.Text = "0";
                 tbTotalTTC.Text = "0";
                 tbTVA.Text = "0";
-                tbRemise.Text = "0%";
+                tbRemise.Text = "0%"; rmizG = "0";
 
                 manip = true;
                 NumLignF = 0;

@@ -134,7 +134,6 @@ namespace Facture_
                 }
 
 
-                MyAdapter.SelectCommand = new OleDbCommand(sql, Conn);
 				OleDbCommand MyTransCmd = new OleDbCommand(sql, Conn, Mytransaction);
 				foreach (string valeur in valeurs)
 				{
@@ -207,7 +206,6 @@ namespace Facture_
 					smgerreur0 = "Utilisateur supprimé avec succès !!!";
 				}
 
-				MyAdapter.SelectCommand = new OleDbCommand(sql, Conn);
 				OleDbCommand MyTransCmd = new OleDbCommand(sql, Conn, Mytransaction);
 				foreach (string valeur in valeurs)
 				{

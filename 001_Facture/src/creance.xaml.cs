@@ -343,7 +343,7 @@ namespace Facture_
             {
                 // _nom is the company name loaded with the parameters. A logo that cannot be
                 // loaded switches to the default image.
-                lbAdresse.Content = _nom.ToUpper();
+                lbNomSociete.Content = _nom.ToUpper();
                 imgLogo.Source = new BitmapImage(new Uri(_cheminLogo, UriKind.RelativeOrAbsolute));
             }//fin try
             catch (Exception)

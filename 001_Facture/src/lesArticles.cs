@@ -86,7 +86,6 @@ namespace Facture_
                         string LastNumeroLot = "";
                         foreach (System.Data.DataRow myrow in tb_prod)
                         {
-                            i++;
                             isGestLot = _isGesLo == true ? bool.Parse(myrow["GestionLot"].ToString()) : false;
 
                             NumeroArticle = myrow["NumeroArticle"].ToString();
@@ -108,6 +107,7 @@ namespace Facture_
                                 {
                                     isGestStock = myrow["TypeArticle"].ToString().StartsWith("Infi") || myrow["TypeArticle"].ToString().StartsWith("Presta") || myrow["TypeArticle"].ToString().StartsWith("Serv") ? false : true;
                                     ebjq += QuantiteDispo + "|"; ebjq += isGestStock.ToString();
+                                    i++;
                                     Add(NomArticle + " : " + DescriptionArticle);
                                     _Data[i, 0] = NomArticle + " : " + DescriptionArticle;
                                     _Data[i, 1] = ebjq;
@@ -120,6 +120,7 @@ namespace Facture_
                             {
                                 isGestStock = true; QuantiteDispo = myrow["QtActuelle"].ToString();
                                 ebjq += QuantiteDispo + "|"; ebjq += isGestStock.ToString();
+                                i++;
                                 Add(NomArticle + " : " + DescriptionArticle + "-" + RefLot);
                                 _Data[i, 0] = NomArticle + " : " + DescriptionArticle + "-" + RefLot;
                                 _Data[i, 1] = ebjq;

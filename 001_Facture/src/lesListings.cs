@@ -90,8 +90,8 @@ namespace Facture_
         {
             try
             {
-                    // The label named for the address shows the company name in upper case.
-                    lbAdresse.Content = _nom.ToUpper();
+                    // The company name shows in upper case.
+                    lbNomSociete.Content = _nom.ToUpper();
                     imgLogo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(_cheminLogo, UriKind.RelativeOrAbsolute));
 
             }
