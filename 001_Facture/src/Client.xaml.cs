@@ -197,8 +197,8 @@ namespace Facture_
                 // connection itself.
                 Conn.Close();
 
-                wpClient.DataContext = mesClient;
                 wpParam.DataContext = mesParam;
+                wpClient.DataContext = mesClient;
 
                 // This default view is the one the wpClient bindings follow, so moving myNav
                 // changes which customer the fields show.

@@ -210,8 +210,8 @@ namespace Facture_
 
                 _nbrLigneTotImpr = mesTransf.AsEnumerable().Select(num => num.Field<string>("ReferenceTransfert")).Count();
 
-                wpArticle.DataContext = mesProduit;
                 wpParam.DataContext = mesParam;
+                wpArticle.DataContext = mesProduit;
 
                 myNav = CollectionViewSource.GetDefaultView(mesProduit);
                 myNav.MoveCurrentToLast();

@@ -145,8 +145,8 @@ namespace Facture_
                 MyAdapter.Fill(dsAcquereur, "tb_Acquereur");
                 mesAcquereur = dsAcquereur.Tables["tb_Acquereur"];
                 Conn.Close();
-                wpAcquereur.DataContext = mesAcquereur;
                 wpParam.DataContext = mesParam;
+                wpAcquereur.DataContext = mesAcquereur;
                 myNav = CollectionViewSource.GetDefaultView(mesAcquereur);
                 // Every load, including the one after a save, ends on the last buyer.
                 myNav.MoveCurrentToLast();

@@ -126,7 +126,7 @@ namespace Facture_
                 MyAdapter.SelectCommand = new OleDbCommand(leSelectFournisseur, Conn);
                 MyAdapter.Fill(dsFournisseur, "tb_Fournisseur"); mesFournisseur = dsFournisseur.Tables["tb_Fournisseur"];
                 Conn.Close();
-                wpFournisseur.DataContext = mesFournisseur; wpParam.DataContext = mesParam;
+                wpParam.DataContext = mesParam; wpFournisseur.DataContext = mesFournisseur;
                 // The window opens on the last supplier. After an insert or delete, the reload
                 // also lands here.
                 myNav = CollectionViewSource.GetDefaultView(mesFournisseur); myNav.MoveCurrentToLast();
