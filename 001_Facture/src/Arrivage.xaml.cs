@@ -964,20 +964,25 @@ namespace Facture_
 
         private void DgCell_LostKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
-            // The header "TheNext" marks the last column, so renaming it turns off moving to the
-            // next row.
-            if (dGItems.CurrentColumn.Header.ToString() == "TheNext")
+            try
             {
-                _indexAjout = dGItems.SelectedIndex + 1;
-                // When no row is selected, SelectedIndex is -1, which would give 0. The move is
-                // pushed to row 1 instead.
-                _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
-                // The cursor goes to the first column of the following row, the new-row
-                // placeholder when it is last.
-                DataGridCellInfo test = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[0]);
-                dGItems.CurrentCell = test;
-                dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                // The header "TheNext" marks the last column, so renaming it turns off moving to the
+                // next row. The move waits until the focus has left the cell, not just gone into its
+                // editing box, so the typed quantity is kept.
+                if (!((DataGridCell)sender).IsKeyboardFocusWithin && dGItems.CurrentColumn.Header.ToString() == "TheNext")
+                {
+                    _indexAjout = dGItems.SelectedIndex + 1;
+                    // When no row is selected, SelectedIndex is -1, which would give 0. The move is
+                    // pushed to row 1 instead.
+                    _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
+                    // The cursor goes to the first column of the following row, the new-row
+                    // placeholder when it is last; past the last row the error is dropped.
+                    DataGridCellInfo test = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[0]);
+                    dGItems.CurrentCell = test;
+                    dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                }
             }
+            catch (Exception) { }
         }
 
         #endregion

@@ -1016,23 +1016,28 @@ namespace Facture_
         //Lose keyboard focus pour désactiver la première selection d'un item sous la souris
         private void DgCell_LostKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
-            // Leaving a cell updates the line number, defaults and amount before the focus moves
-            // on.
-            if (manip) { AjoutLigneBonCmd(); }
-
-            //Passer à la ligne suivante après la colonne du montant
-            if (dGItems.CurrentColumn.Header.ToString() == "MontantAccord")
+            try
             {
-                // After the amount column, the current cell moves to column 1 of the next row.
-                // With no selection SelectedIndex is -1, so the target becomes row 1. The header
-                // test relies on the columns being generated with the table's column names.
-                _indexAjout = dGItems.SelectedIndex + 1;
-                _indexAjout = (_indexAjout == 0) ? 1 : _indexAjout;
-                System.Windows.Controls.DataGridCellInfo cellier = new System.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
-                dGItems.CurrentCell = cellier;
-                dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                // Leaving a cell updates the line number, defaults and amount before the focus moves
+                // on.
+                if (manip) { AjoutLigneBonCmd(); }
 
+                //Passer à la ligne suivante après la colonne du montant
+                if (dGItems.CurrentColumn.Header.ToString() == "MontantAccord")
+                {
+                    // After the amount column, the current cell moves to column 1 of the next row.
+                    // With no selection SelectedIndex is -1, so the target becomes row 1; past the
+                    // last row the error is dropped. The header test relies on the columns being
+                    // generated with the table's column names.
+                    _indexAjout = dGItems.SelectedIndex + 1;
+                    _indexAjout = (_indexAjout == 0) ? 1 : _indexAjout;
+                    System.Windows.Controls.DataGridCellInfo cellier = new System.Windows.Controls.DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
+                    dGItems.CurrentCell = cellier;
+                    dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+
+                }
             }
+            catch (Exception) { }
         }
 
         private void DgCell_GotKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)

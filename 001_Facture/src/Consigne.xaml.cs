@@ -759,22 +759,27 @@ namespace Facture_
 
         private void DgCell_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            if (manip) AjoutLigneConsigne();
-
-            // "TheNext" is the header of the guarantee column in the XAML; the header row is
-            // hidden. Leaving that last column moves editing to the article column of the next
-            // row.
-            if (dGItems.CurrentColumn.Header.ToString() == "TheNext")
+            try
             {
-                _indexAjout = dGItems.SelectedIndex + 1;
-                // With no selection SelectedIndex is -1, which would give 0. Row 1 is used
-                // instead.
-                _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
+                if (manip) AjoutLigneConsigne();
 
-                DataGridCellInfo cellInfo_Col2 = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
-                dGItems.CurrentCell = cellInfo_Col2;
-                dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                // "TheNext" is the header of the guarantee column in the XAML (the only column with
+                // a header; the header row is hidden). Once the focus has left that last cell, not
+                // just gone into its editing box, editing moves to the article column of the next
+                // row; past the last row the error is dropped.
+                if (!((DataGridCell)sender).IsKeyboardFocusWithin && dGItems.CurrentColumn.Header.ToString() == "TheNext")
+                {
+                    _indexAjout = dGItems.SelectedIndex + 1;
+                    // With no selection SelectedIndex is -1, which would give 0. Row 1 is used
+                    // instead.
+                    _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
+
+                    DataGridCellInfo cellInfo_Col2 = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
+                    dGItems.CurrentCell = cellInfo_Col2;
+                    dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                }
             }
+            catch (Exception) { }
         }
 
         private void DgCell_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)

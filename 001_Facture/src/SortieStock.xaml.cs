@@ -873,16 +873,20 @@ namespace Facture_
 
         private void DgCell_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            if (manip == true)
+            try
             {
-                AjoutLigneSortie();
+                if (manip == true)
+                {
+                    AjoutLigneSortie();
+                }
+                if (dGItems.CurrentColumn.Header.ToString() == "DatePeremp")
+                {
+                    _indexAjout = dGItems.SelectedIndex + 1; _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
+                    DataGridCellInfo _dgc = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
+                    dGItems.CurrentCell = _dgc; dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
+                }
             }
-            if (dGItems.CurrentColumn.Header.ToString() == "DatePeremp")
-            {
-                _indexAjout = dGItems.SelectedIndex + 1; _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
-                DataGridCellInfo _dgc = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[1]);
-                dGItems.CurrentCell = _dgc; dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
-            }
+            catch (Exception) { }
         }
 
         private void dGItems_GotFocus(object sender, RoutedEventArgs e)

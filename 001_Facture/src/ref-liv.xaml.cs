@@ -71,6 +71,12 @@ namespace Facture_
             // would not allow that.
             this.Hide();
         }
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // The title-bar × hides the window like "Quitter", so Window1 can show it again.
+            e.Cancel = true;
+            this.Hide();
+        }
         /// <summary>
         /// Refills every field from the saved values, so edits never confirmed with Yes are
         /// discarded.
