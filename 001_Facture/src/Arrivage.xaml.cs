@@ -801,12 +801,12 @@ namespace Facture_
                                                         where arr.Field<string>("NumeroReference").ToUpper() == numRef
                                                         select arr;
 
-                wPanelFournisseur.DataContext = marr.AsDataView();
-                wpInfoplus.DataContext = marr.AsDataView();
-
                 // The combo is bound to the found arrival rows so it shows the stored supplier
                 // name. ModificationArrivage later reads that text and rebinds to the full list.
                 cbFournisseur.ItemsSource = marr.AsDataView();
+
+                wPanelFournisseur.DataContext = marr.AsDataView();
+                wpInfoplus.DataContext = marr.AsDataView();
 
                 EnumerableRowCollection<DataRow> mesLotsArr = from mlA in mesLotsArrivage.AsEnumerable()
                                                               where mlA.Field<string>("NumeroReference").ToUpper() == numRef

@@ -852,10 +852,10 @@ namespace Facture_
                
                 //Chercher le bon de commande ayant le numéro _numRef et ses lignes
                 var Bon_Cmd = from helArr in mesBonCmd.AsEnumerable() where helArr.Field<string>("NumeroBonCmd") == numRef select helArr;
-                wPanelFournisseur.DataContext = Bon_Cmd.AsDataView();
-                wpInfoplus.DataContext = Bon_Cmd.AsDataView();
                 // The combo is bound to the found header row, so it shows that order's supplier.
                 cbFournisseur.ItemsSource = Bon_Cmd.AsDataView();
+                wPanelFournisseur.DataContext = Bon_Cmd.AsDataView();
+                wpInfoplus.DataContext = Bon_Cmd.AsDataView();
                 //Afficher les articles du bon de commande trouvé
                 var myLigneFact = from mlA in  mesLigneBonCmd.AsEnumerable() where mlA.Field<string>("NumeroBonCmd") == numRef select mlA;
                 dGItems.ItemsSource = myLigneFact.AsDataView();

@@ -287,12 +287,10 @@ namespace Facture_
                 {
                     ChargerDB();
 
-                    // The last deposit is the row with the highest NumControle, not the highest
-                    // number. If tb_Consigne is empty, Max throws and the catch leaves the screen
-                    // unchanged.
-                    int lastNum = mesConsignes.AsEnumerable().Select(num => num.Field<int>("NumControle")).Max();
-                    var numControleM = from num in mesConsignes.AsEnumerable() where num.Field<int>("NumControle") == lastNum select new { numConsigne = num.Field<string>("NumeroConsigne") };
-                    foreach (var at in numControleM) { test = at.numConsigne.ToString(); }
+                    // The last deposit has the highest number (IncrementNum keeps the width, so the
+                    // text order is the number order); tb_Consigne holds one row per line. If it
+                    // is empty, Last throws and the catch leaves the screen unchanged.
+                    test = mesConsignes.AsEnumerable().Select(num => num.Field<string>("NumeroConsigne")).OrderBy(num => num).Last();
                     tbNumeroConsigne.Text = IncrementNum(test);
                 }
                 else { tbNumeroConsigne.Text = ""; }
@@ -481,9 +479,9 @@ namespace Facture_
                 // text after upper-casing. A number stored in lower case is never found.
                 var _rech = from arr in mesConsignes.AsEnumerable() where arr.Field<string>("NumeroConsigne") == numRef select arr;
 
+                cbClient.ItemsSource = _rech.AsDataView<DataRow>();
                 wPanelFournisseur.DataContext = _rech.AsDataView<DataRow>();
                 wpInfoplus.DataContext = _rech.AsDataView<DataRow>();
-                cbClient.ItemsSource = _rech.AsDataView<DataRow>();
                 dGItems.ItemsSource = _rech.AsDataView<DataRow>();
                 dGItems.IsReadOnly = true;
                 _numReference = "";

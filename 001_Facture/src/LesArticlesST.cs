@@ -62,8 +62,8 @@ namespace Facture_
                     {
                         var n = from ar in mDataset.Tables["tb_rticle"].AsEnumerable()
                                       where ar.Field<String>("StatutArticle") == "Actif - En vente" || ar.Field<String>("StatutArticle") == "Actif - En Mouvement"
-                                      where ar.Field<bool>("GestionLot") == false || (ar.Field<float>("QtActuelle") > 0 && (ar.Field<String>("StatutLot") == "Actif - En vente" || ar.Field<String>("StatutLot") == "Actif - En Mouvement"))
-                                      orderby ar.Field<DateTime>("DateArrivage")
+                                      where ar.Field<bool>("GestionLot") == false || (ar.Field<float?>("QtActuelle") > 0 && (ar.Field<String>("StatutLot") == "Actif - En vente" || ar.Field<String>("StatutLot") == "Actif - En Mouvement"))
+                                      orderby ar.Field<DateTime?>("DateArrivage")
                                       select ar;
                         var i = -1;
                         var g = false;

@@ -461,9 +461,9 @@ namespace Facture_
                           where srt.Field<string>("NumeroSortie") == numRef
                           select srt;
 
+                cbAcquereur.ItemsSource = rq1.AsDataView();
                 wPanelFournisseur.DataContext = rq1.AsDataView();
                 wpInfoplus.DataContext = rq1.AsDataView();
-                cbAcquereur.ItemsSource = rq1.AsDataView();
 
                 var rq2 = from mlS in mesLigneSortie.AsEnumerable()
                           where mlS.Field<string>("NumeroSortie") == numRef

@@ -366,9 +366,9 @@ namespace Facture_
                 var maFacture = from fc in mesfactures.AsEnumerable()
                                 where fc.Field<string>("NumeroFacture") == numFacture
                                 select fc;
+                cbClient.ItemsSource = maFacture.AsDataView();
                 wPanelClient.DataContext = maFacture.AsDataView();
                 wPanelMontant.DataContext = maFacture.AsDataView();
-                cbClient.ItemsSource = maFacture.AsDataView();
 
                 var mesLignF = from mlf in mesLignefactures.AsEnumerable()
                                where mlf.Field<string>("NumeroFacture") == numFacture
@@ -725,7 +725,7 @@ namespace Facture_
                         // 3 to 7 shows one "05.jpg", and 8 or 9 shows two. The first coin goes
                         // into slot iBillet and a second one into slot iBillet + 1.
                         case 0: //Montant à 1 chiffre
-                            int mon1 = int.Parse(lemontant);
+                            int mon1 = leMontantEntier;
                             if (mon1 >= 3)
                             {
                                 // The ladder writes the picture into slot number iBillet and
@@ -2555,9 +2555,9 @@ namespace Facture_
                         }
 
                         //-------//--------//--------//--------//------//-----**************************
+                        // ManipFacture deletes the dropped lines by comparing with the stored ones.
                         if (dsFacturation.HasChanges(DataRowState.Deleted))
                         {
-                            MyAdapter.Update(newLignefacture.GetChanges(DataRowState.Deleted));
                             dsFacturation.AcceptChanges();
                         }
 
@@ -3371,6 +3371,8 @@ namespace Facture_
                         rmizG = ((float.Parse(rmizG) * 100) / float.Parse(_totalHT)).ToString("00.00");
                     }
                     tbRemise.Text = rmizG + "%";
+                    // The totals take the new discount at once, as after a line discount.
+                    if (manip) { dGItems.SelectedIndex = 0; AjoutLigneFacture(); }
                 }
                 else
                 {
