@@ -222,6 +222,12 @@ namespace Facture_
 
                 int cmp = 1;
                 lstConsigne.Items.Clear();
+                // The headers of the previous client's articles are cleared first.
+                foreach (Label lbType in new Label[] { lbType1, lbType2, lbType3, lbType4, lbType5, lbType6, lbType7 })
+                {
+                    lbType.Content = null;
+                    lbType.ToolTip = null;
+                }
                 // All quantities go into one horizontal panel, one list item, so each 47-wide
                 // block lines up under the 47-wide header label above it.
                 StackPanel stpanel = new StackPanel();

@@ -484,6 +484,8 @@ namespace Facture_
                 _QuatiteT = "";
                 Conn.Close();
                 _LotRefbis = "";
+                // After an add or a delete the reload shows the last article: its lots follow it.
+                if (laManip == 'I' || laManip == 'D') _numArticle = "";
                 ChargerProduit();
             }
             catch (Exception)
@@ -511,12 +513,45 @@ namespace Facture_
         }
 
 
+        // The buttons of wpNav are hidden one by one, so the reduced window keeps wpNav hidden.
         void cacheImprime()
         {
+            wPanelManip.Visibility = System.Windows.Visibility.Hidden;
+            wrapPanel1.Visibility = System.Windows.Visibility.Hidden;
+            btAcceuil.Visibility = System.Windows.Visibility.Hidden;
+            btQuitter.Visibility = System.Windows.Visibility.Hidden;
+            btClient.Visibility = System.Windows.Visibility.Hidden;
+            btSortie.Visibility = System.Windows.Visibility.Hidden;
+            btFournisseur.Visibility = System.Windows.Visibility.Hidden;
+            btEntree.Visibility = System.Windows.Visibility.Hidden;
+            imgFactureplus.Visibility = System.Windows.Visibility.Hidden;
+            btListEntre.Visibility = System.Windows.Visibility.Hidden;
+            btListSortie.Visibility = System.Windows.Visibility.Hidden;
+            btMouvS.Visibility = System.Windows.Visibility.Hidden;
+            btEnregistrer.Visibility = System.Windows.Visibility.Hidden;
+            btListing.Visibility = System.Windows.Visibility.Hidden;
+            btMouvement.Visibility = System.Windows.Visibility.Hidden;
+            btImprimer.Visibility = System.Windows.Visibility.Hidden;
         }
 
         void apresImprime()
         {
+            wPanelManip.Visibility = System.Windows.Visibility.Visible;
+            wrapPanel1.Visibility = System.Windows.Visibility.Visible;
+            btAcceuil.Visibility = System.Windows.Visibility.Visible;
+            btQuitter.Visibility = System.Windows.Visibility.Visible;
+            btClient.Visibility = System.Windows.Visibility.Visible;
+            btSortie.Visibility = System.Windows.Visibility.Visible;
+            btFournisseur.Visibility = System.Windows.Visibility.Visible;
+            btEntree.Visibility = System.Windows.Visibility.Visible;
+            imgFactureplus.Visibility = System.Windows.Visibility.Visible;
+            btListEntre.Visibility = System.Windows.Visibility.Visible;
+            btListSortie.Visibility = System.Windows.Visibility.Visible;
+            btMouvS.Visibility = System.Windows.Visibility.Visible;
+            btEnregistrer.Visibility = System.Windows.Visibility.Visible;
+            btListing.Visibility = System.Windows.Visibility.Visible;
+            btMouvement.Visibility = System.Windows.Visibility.Visible;
+            btImprimer.Visibility = System.Windows.Visibility.Visible;
         }
 
         private FlowDocument TransfImpression()
@@ -1444,6 +1479,7 @@ namespace Facture_
 
         private void btLotSuiv_Click(object sender, RoutedEventArgs e)
         {
+            _LotRefbis = ""; _QuatiteT = "";
             myNavLot.MoveCurrentToNext();
             if (tbNumeroLot.Text == "")
             {
@@ -1452,6 +1488,7 @@ namespace Facture_
         }
         private void btLotPrec_Click(object sender, RoutedEventArgs e)
         {
+            _LotRefbis = ""; _QuatiteT = "";
             myNavLot.MoveCurrentToPrevious();
             if (tbNumeroLot.Text == "")
             {

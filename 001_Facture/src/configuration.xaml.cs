@@ -282,6 +282,7 @@ namespace Facture_
 					File.Copy(dlg.FileName, savedPath, true);
 
 					tbCheminLogo.Text = savedPath;
+					tbCheminLogo.GetBindingExpression(TextBox.TextProperty).UpdateSource();
 					imgLoaderLogo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(tbCheminLogo.Text, UriKind.RelativeOrAbsolute));
                     updateLogo = true;
 				}
