@@ -127,11 +127,10 @@ namespace Facture_
                 if (tbRaisonS.Text != "")
                 { 
                     // Raison sociale is read as a 4-character form, a separator, then the rest:
-                    // "SARL Nom" shows "SARL" with tooltip "Nom". Text of 1 to 4 characters throws
-                    // here. The outer catch then shows the parameters message, and the labels
-                    // below stay unfilled.
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4); 
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5 ); 
+                    // "SARL Nom" shows "SARL" with tooltip "Nom". A text of 4 characters or fewer
+                    // is shown whole, with an empty tooltip.
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
                 string _gsm = tbGSMS.Text != "" ? ", GMS : " + tbGSMS.Text : "";
                 string _fax = tbFaxS.Text != "" ? ", Fax : " + tbFaxS.Text : "";
@@ -355,9 +354,9 @@ namespace Facture_
                     // opened.
                     ChargerDB();
                     // Takes the order with the highest NumControle, i.e. the last one inserted,
-                    // not the highest order number. On an empty tb_BonCommande, Max throws and the
-                    // catch leaves the form unchanged.
-                    var benumm = mesBonCmd.AsEnumerable().Select(num => num.Field<int>("NumControle")).Max();
+                    // not the highest order number. On an empty tb_BonCommande no row matches, the
+                    // last number stays "" and IncrementNum leaves the number blank to be typed.
+                    var benumm = mesBonCmd.AsEnumerable().Select(num => num.Field<int>("NumControle")).DefaultIfEmpty().Max();
                     var benum = from d in mesBonCmd.AsEnumerable() where d.Field<int>("NumControle") == benumm select new { NumBonCmd = d.Field<string>("NumeroBonCmd") };
                     foreach (var item2 in benum)
                     {
@@ -478,7 +477,7 @@ namespace Facture_
                 btEnregistrer.IsEnabled = true;
                 btImprimer.IsEnabled = true;
             }
-            catch (Exception) { Conn.Close(); }
+            catch (Exception er) { Conn.Close(); MessageBox.Show(er.Message, "Facture+ : Modification bon de commande", MessageBoxButton.OK, MessageBoxImage.Error); }
 
         }
         //Méthode pour formater les cellules de datagrid
@@ -568,6 +567,7 @@ namespace Facture_
         //Méthodes pour la manip
         public void ManipBonCmd(char laManip)
         {
+            string _numRefAvant = _numReference;
             try
             {
                 Conn.ConnectionString = this.StrConn; Conn.Open();
@@ -639,8 +639,9 @@ namespace Facture_
             catch (Exception er)
             {
                 // Closing the connection rolls back a transaction that is still pending, so
-                // nothing from this attempt is kept.
-                Conn.Close();
+                // nothing from this attempt is kept. The stored number goes back unquoted for the
+                // next try.
+                Conn.Close(); _numReference = _numRefAvant;
                 msgManip = "Cela peut arriver si un type de données n'est pas correct ou que les références de le bon de commande existent déjà. \n Vérifiez vos données et réessayez…";
                 MessageBox.Show(er.Message, "Facture+ : Mise à jour bon de commande", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -1192,7 +1193,7 @@ namespace Facture_
                     int n = 0;
                     //Nombre de pages du document
                     int nPgeFact = 0;
-                    int tols  = 0;
+                    double tols  = 0;
 
                     // Each page table holds 21 article rows, and a page not filled to 21 gets
                     // blank rows.
@@ -1400,9 +1401,9 @@ namespace Facture_
                                 colP = Quantites[nc];
                                 vTVA = "";
                                 totP = produitTotals[nc];
-                                // Quantities are summed with int.Parse. A decimal quantity such as
-                                // "1,5" throws and stops the document at this page.
-                                tols+= int.Parse(colP);
+                                // Quantities are summed with double.Parse in the current culture,
+                                // the culture colP was written in, so "1,5" counts as 1.5.
+                                tols+= double.Parse(colP);
                             }
 
                             Paragraph p1q = new Paragraph(new Run(" " + deb));
