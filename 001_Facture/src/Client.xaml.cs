@@ -100,9 +100,9 @@ namespace Facture_
                 {
                     // Expects a "CODE: description" layout with the code in the first 4
                     // characters. "SA  : Société Anonyme" shows "SA  " with the tooltip " Société
-                    // Anonyme". Text shorter than 5 characters throws and ends in the catch below.
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    // Anonyme". Shorter text shows as it is, with no tooltip.
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
 
                 string gsm = tbGSMS.Text != "" ? ", GMS : " + tbGSMS.Text : "";
@@ -368,8 +368,8 @@ namespace Facture_
         {
             try
             {
-                // Newest invoice first; DateFacturation must be non-null for Field<DateTime>.
-                EnumerableRowCollection<DataRow> query = from x in mesFacture.AsEnumerable() where x.Field<string>("NumeroClient") == num_Client orderby x.Field<DateTime>("DateFacturation") descending select x;
+                // Newest invoice first; invoices without a DateFacturation come last.
+                EnumerableRowCollection<DataRow> query = from x in mesFacture.AsEnumerable() where x.Field<string>("NumeroClient") == num_Client orderby x.Field<DateTime?>("DateFacturation") descending select x;
 
                 ltbHistorique.ItemsSource = query.AsDataView();
             }
@@ -401,9 +401,10 @@ namespace Facture_
 
         /// <summary>
         /// 'I' inserts from the form controls and 'D' deletes by the shown number, both in one
-        /// transaction, and the tables are reloaded afterwards.
+        /// transaction, and the tables are reloaded afterwards. Returns false, after the error
+        /// box, when the statement fails.
         /// </summary>
-        public void ManipClient(char laManip)
+        public bool ManipClient(char laManip)
         {
             try
             {
@@ -475,6 +476,7 @@ namespace Facture_
 
                 Conn.Close();
                 ChargerClient();
+                return true;
             }
             catch (Exception)
             {
@@ -482,6 +484,7 @@ namespace Facture_
                 // connection rolls it back.
                 Conn.Close();
                 MessageBox.Show("Erreur survenue lors de la mise jour de la base de données. \nVérifiez vos données...", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
             }
         }
 
@@ -581,9 +584,11 @@ namespace Facture_
             MessageBoxResult result = MessageBox.Show(leMess, "Facture+ : Suppression client", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
             {
-                ManipClient('D');
-                leMess = "Client supprimé avec succès !!!";
-                MessageBox.Show(leMess, "Facture+ : Suppression client", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                if (ManipClient('D'))
+                {
+                    leMess = "Client supprimé avec succès !!!";
+                    MessageBox.Show(leMess, "Facture+ : Suppression client", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                }
             }
         }
 
@@ -784,11 +789,12 @@ namespace Facture_
                             // runs.
                             if (tbNumeroClient.Text != "" && tbNomClient.Text != "")
                             {
-                                ManipClient('I');
-
-                                leMess = "Client ajouté avec succès !!!";
-                                MessageBox.Show(leMess, "Facture+ : Nouveau client", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                                btEnregistrer.IsEnabled = false;
+                                if (ManipClient('I'))
+                                {
+                                    leMess = "Client ajouté avec succès !!!";
+                                    MessageBox.Show(leMess, "Facture+ : Nouveau client", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                    btEnregistrer.IsEnabled = false;
+                                }
 
                             }
                             else

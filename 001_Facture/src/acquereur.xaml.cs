@@ -89,11 +89,10 @@ namespace Facture_
                 if (tbRaisonS.Text != "")
                 {
                     // This expects the combo's "CODE: label" form. For example, "SARL: Société
-                    // ..." gives "SARL" and the text after position 5. A value shorter than 5
-                    // characters throws here, and the catch below then skips the remaining
-                    // letterhead labels.
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    // ..." gives "SARL" and the text after position 5. A shorter value shows as
+                    // it is, with no tooltip.
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
                 // Optional parts get their ", " separator only when filled, so empty fields leave
                 // no dangling commas.
@@ -166,10 +165,10 @@ namespace Facture_
             try
             {
                 // Sorties match on the exact, case-sensitive buyer number and are listed newest
-                // first.
+                // first; sorties without a DateSortie come last.
                 var query = from fecIP in mesSortie.AsEnumerable()
                             where fecIP.Field<string>("NumeroAcquereur") == num_Acquereur
-                            orderby fecIP.Field<DateTime>("DateSortie") descending
+                            orderby fecIP.Field<DateTime?>("DateSortie") descending
                             select fecIP;
 
                 // The assignment comes last, so on any failure the empty catch leaves the previous
@@ -199,7 +198,7 @@ namespace Facture_
             }
         }
 
-        public void ManipAcquereur(char laManip)
+        public bool ManipAcquereur(char laManip)
         {
             try
             {
@@ -291,6 +290,7 @@ namespace Facture_
                 // Reloading after the commit makes the screen reflect the database and moves to
                 // the last buyer.
                 ChargerAcquereur();
+                return true;
             }
             catch (Exception excte)
             {
@@ -298,6 +298,8 @@ namespace Facture_
                 MessageBox.Show(
                     "Erreur survenue lors de la mise jour de la base de données. \nVérifiez vos données...",
                     "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Error);
+                // The caller gets false and shows no success message.
+                return false;
             }
         }
 
@@ -394,10 +396,12 @@ namespace Facture_
 
             if (resultat == MessageBoxResult.Yes)
             {
-                ManipAcquereur('D');
-                var msgOk = "Acquereur supprimé avec succès !!!";
-                MessageBox.Show(msgOk, "Facture+ : Suppression acquereur", MessageBoxButton.OK,
-                    MessageBoxImage.Information);
+                if (ManipAcquereur('D'))
+                {
+                    var msgOk = "Acquereur supprimé avec succès !!!";
+                    MessageBox.Show(msgOk, "Facture+ : Suppression acquereur", MessageBoxButton.OK,
+                        MessageBoxImage.Information);
+                }
             }
         }
 
@@ -602,11 +606,13 @@ namespace Facture_
                             // A number and a name are the minimum required for an insert.
                             if (tbNumeroAcquereur.Text != "" && tbNomAcquereur.Text != "")
                             {
-                                ManipAcquereur('I');
-                                var msgOk = "Acquereur ajouté avec succès !!!";
-                                MessageBox.Show(msgOk, "Facture+ : Nouveau acquereur", MessageBoxButton.OK,
-                                    MessageBoxImage.Information);
-                                btEnregistrer.IsEnabled = false;
+                                if (ManipAcquereur('I'))
+                                {
+                                    var msgOk = "Acquereur ajouté avec succès !!!";
+                                    MessageBox.Show(msgOk, "Facture+ : Nouveau acquereur", MessageBoxButton.OK,
+                                        MessageBoxImage.Information);
+                                    btEnregistrer.IsEnabled = false;
+                                }
                             }
                             else
                             {

@@ -77,7 +77,7 @@ namespace Facture_
                 lbNomSociete.Content = tbNomS.Text.ToUpper();
 
                 //decomposition de la raison sociale
-                if (tbRaisonS.Text != "") { lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4); lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length-5); }
+                if (tbRaisonS.Text != "") { lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length)); lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : ""; }
 
                 // Each optional part carries its own separator, so missing values leave no stray
                 // commas.
@@ -142,11 +142,10 @@ namespace Facture_
         {
             try
             {
-                // Field<DateTime> throws on a null DateArrivage. The empty catch then leaves the
-                // previous list in place.
+                // Newest arrival first; arrivals without a DateArrivage come last.
                 var historique = from F in mesArrivage.AsEnumerable()
                                  where F.Field<String>("NumeroFournisseur") == num_Fournisseur
-                                 orderby F.Field<DateTime>("DateArrivage") descending
+                                 orderby F.Field<DateTime?>("DateArrivage") descending
                                  select F;
                 ltbHistorique.ItemsSource = historique.AsDataView();
             }
@@ -168,7 +167,7 @@ namespace Facture_
             }
         }
 
-        public void ManipFournisseur(char laManip)
+        public Boolean ManipFournisseur(char laManip)
         {
             try
             {
@@ -222,11 +221,12 @@ namespace Facture_
                 LaCommande.ExecuteNonQuery(); LaTransaction.Commit();
                 // The reload brings the grid back in line with the database and moves to the last
                 // record.
-                Conn.Close(); ChargerFournisseur();
+                Conn.Close(); ChargerFournisseur(); return true;
             }
             catch (Exception)
             {
-                Conn.Close(); MessageBox.Show("Erreur survenue lors de la mise jour de la base de données. \nVérifiez vos données...", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Error);
+                // The caller gets false and shows no success message.
+                Conn.Close(); MessageBox.Show("Erreur survenue lors de la mise jour de la base de données. \nVérifiez vos données...", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Error); return false;
             }
         }
 
@@ -282,8 +282,11 @@ namespace Facture_
             MessageBoxResult result = MessageBox.Show(msge, "Facture+ : Suppression acquereur", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
             {
-                ManipFournisseur('D'); String msg = "Fournisseur supprimé avec succès !!!";
-                MessageBox.Show(msg, "Facture+ : Suppression acquereur", MessageBoxButton.OK, MessageBoxImage.Information);
+                if (ManipFournisseur('D'))
+                {
+                    String msg = "Fournisseur supprimé avec succès !!!";
+                    MessageBox.Show(msg, "Facture+ : Suppression acquereur", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
             }
         }
 
@@ -442,10 +445,12 @@ namespace Facture_
                             // A supplier needs at least a number and a name before it is inserted.
                             if (tbNumeroFournisseur.Text != "" && tbNomFournisseur.Text != "")
                             {
-                                ManipFournisseur('I');
-                                String msg = "Fournisseur ajouté avec succès !!!";
-                                MessageBox.Show(msg, "Facture+ : Nouveau acquereur", MessageBoxButton.OK, MessageBoxImage.Information);
-                                btEnregistrer.IsEnabled = false;
+                                if (ManipFournisseur('I'))
+                                {
+                                    String msg = "Fournisseur ajouté avec succès !!!";
+                                    MessageBox.Show(msg, "Facture+ : Nouveau acquereur", MessageBoxButton.OK, MessageBoxImage.Information);
+                                    btEnregistrer.IsEnabled = false;
+                                }
                             }
                             else 
                             { 
