@@ -26,7 +26,7 @@ namespace Facture_
         /// <summary>
         /// Each row matches the entry at the same position in the list, with columns for number,
         /// label, stock, batch, alert threshold, manufacture date, expiry date and batch reference;
-        /// there is room for 1000 rows.
+        /// the constructor sizes it to the rows read.
         /// </summary>
         public string[,] _Data = new string[1000, 8];
         /// <summary>
@@ -65,9 +65,10 @@ namespace Facture_
                                       where ar.Field<bool>("GestionLot") == false || (ar.Field<float?>("QtActuelle") > 0 && (ar.Field<String>("StatutLot") == "Actif - En vente" || ar.Field<String>("StatutLot") == "Actif - En Mouvement"))
                                       orderby ar.Field<DateTime?>("DateArrivage")
                                       select ar;
+                        _Data = new string[n.Count(), 8];
                         var i = -1;
                         var g = false;
-                        var tampon = "";
+                        var tampon = new List<string>();
                         foreach (DataRow r in n)
                         {
                             // The flag is read from its text form, "True" or "False".
@@ -85,9 +86,9 @@ namespace Facture_
 
                             if (g == false)
                             {
-                                // Without batch management an item adds only one entry; a row with
-                                // the same item number as the previous row adds nothing.
-                                if (NumeroArticle != tampon)
+                                // Without batch management an item adds only one entry; a later row
+                                // with an item number already listed adds nothing.
+                                if (!tampon.Contains(NumeroArticle))
                                 {
                                     // The counter starts at -1, so the first entry goes to row 0
                                     // and rows stay in step with the list.
@@ -104,7 +105,7 @@ namespace Facture_
 
                                 }
 
-                                tampon = NumeroArticle;
+                                tampon.Add(NumeroArticle);
                             }
                             //gestion active
                             else
@@ -131,8 +132,7 @@ namespace Facture_
                     }
                     catch (Exception)
                     {
-                        
-                       
+                        System.Windows.MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                     }
                     #endregion
                 }
@@ -142,6 +142,7 @@ namespace Facture_
             catch (Exception)
             {
                 sConnex.Close();
+                System.Windows.MessageBox.Show("Erreur survenue lors de la connexion à la base de données. \nVérifiez si elle n'est pas ouverte ailleurs ou un accès concurrentiel réseau", "Facture+ : Connexion à la base", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }
         }
         public String Quel_Data(String _lArticle)
@@ -149,7 +150,7 @@ namespace Facture_
             String _valeur = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     var _text = _Data[i, 1];
                     // Labels match without regard to case; when no label matches, the result stays
@@ -185,7 +186,7 @@ namespace Facture_
             String _valeur = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     var _text = _Data[i, 1];
                     if (_text.ToUpper() == _lArticle.ToUpper())

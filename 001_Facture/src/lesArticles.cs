@@ -80,10 +80,11 @@ namespace Facture_
                         }
                         else
                         {
-                            tb_prod = _ds.Tables["tb_rticle"].AsEnumerable().Where(mp => mp.Field<string>("StatutArticle") == "Actif - En vente" && (mp.Field<bool>("GestionLot") == false || (mp.Field<float>("QtActuelle") > 0 && mp.Field<string>("StatutLot") == "Actif - En vente")));
+                            tb_prod = _ds.Tables["tb_rticle"].AsEnumerable().Where(mp => mp.Field<string>("StatutArticle") == "Actif - En vente" && (mp.Field<bool>("GestionLot") == false || (mp.Field<float?>("QtActuelle") > 0 && mp.Field<string>("StatutLot") == "Actif - En vente")));
                         }
+                        _Data = new string[tb_prod.Count(), 4];
                         int i = -1; bool isGestLot = false;
-                        string LastNumeroLot = "";
+                        List<string> LastNumeroLot = new List<string>();
                         foreach (System.Data.DataRow myrow in tb_prod)
                         {
                             isGestLot = _isGesLo == true ? bool.Parse(myrow["GestionLot"].ToString()) : false;
@@ -103,7 +104,7 @@ namespace Facture_
                             string ebjq = NumeroArticle + "|" + NumLot + "|" + SeuilAt + "|" + PrixArticle + "|";
                             if (isGestLot == false)
                             {
-                                if (NumeroArticle != LastNumeroLot)
+                                if (!LastNumeroLot.Contains(NumeroArticle))
                                 {
                                     isGestStock = myrow["TypeArticle"].ToString().StartsWith("Infi") || myrow["TypeArticle"].ToString().StartsWith("Presta") || myrow["TypeArticle"].ToString().StartsWith("Serv") ? false : true;
                                     ebjq += QuantiteDispo + "|"; ebjq += isGestStock.ToString();
@@ -113,7 +114,7 @@ namespace Facture_
                                     _Data[i, 1] = ebjq;
                                     _Data[i, 2] = RefLot;
                                     _Data[i, 3] = DateFab + "|" + DatePer;
-                                    LastNumeroLot = NumeroArticle;
+                                    LastNumeroLot.Add(NumeroArticle);
                                 }
                             }
                             else
@@ -131,6 +132,7 @@ namespace Facture_
                     }
                     catch (Exception)
                     {
+                        MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", MessageBoxButton.OK, MessageBoxImage.Hand);
                     }
                 }
             }
@@ -138,6 +140,7 @@ namespace Facture_
             {
                 //Arreter la connexion à la table SQL
                 _conn.Close();
+                MessageBox.Show("Erreur survenue lors de la connexion à la base de données. \nVérifiez si elle n'est pas ouverte ailleurs ou un accès concurrentiel réseau", "Facture+ : Connexion à la base", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -146,7 +149,7 @@ namespace Facture_
             string s = "0";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string a_ =_Data[i, 0];
                     if (a_ == _lArticle)
@@ -171,7 +174,7 @@ namespace Facture_
             string s = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string a_ = _Data[i, 0];
                     if (a_.ToUpper() ==_lArticle.ToUpper())
@@ -196,7 +199,7 @@ namespace Facture_
             string s = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string a_ = _Data[i, 0];
                     if (a_.ToUpper() ==_lArticle.ToUpper())

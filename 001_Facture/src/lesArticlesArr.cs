@@ -15,8 +15,8 @@ namespace Facture_
         public string DescriptionArticle { get; set; }
         /// <summary>
         /// Column 0 holds the same "Nom : Description" text added to the list and column 1 holds
-        /// its article number. Slots fill from 0 with no gaps. A 1001st article throws inside the
-        /// try, which ends the load with the first 1000 kept.
+        /// its article number. Slots fill from 0 with no gaps; the constructor sizes it to the rows
+        /// read.
         /// </summary>
         public string[,] NumPArt = new string[1000, 2];
 
@@ -55,17 +55,16 @@ namespace Facture_
                                         NomArticle = rArt.Field<string>("NomArticle"),
                                         DescriptionArticle = rArt.Field<string>("DescriptionArticle")
                                     };
+                    NumPArt = new string[leSupaArr.Count(), 2];
                     int y = -1;
                     foreach (var art in leSupaArr)
                     {
                         y++;
 
-                        // A null number, name or description throws here. The catch then closes
-                        // the connection, and the rows read so far stay in both the list and the
-                        // array.
+                        // A null name or description is read as empty.
                         NumeroArticle = art.NumeroArticle.ToString();
-                        NomArticle = art.NomArticle.ToString();
-                        DescriptionArticle = art.DescriptionArticle.ToString();
+                        NomArticle = art.NomArticle?.ToString();
+                        DescriptionArticle = art.DescriptionArticle?.ToString();
 
                         Add(NomArticle + " : " + DescriptionArticle);
 
@@ -87,7 +86,7 @@ namespace Facture_
             string _num = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < NumPArt.GetLength(0); i++)
                 {
                     if (NumPArt[i, 0] != null)
                     {

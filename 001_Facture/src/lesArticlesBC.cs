@@ -19,8 +19,7 @@ namespace Facture_
         public string QuantiteAppro { get; set; }
         public string PrixAchat { get; set; }
         /// <summary>
-        /// Holds at most 1000 articles; a 1001st row throws IndexOutOfRangeException, which the
-        /// constructor catches, keeping the rows already loaded.
+        /// One row per article; the constructor sizes it to the rows read.
         /// </summary>
         public string[,] _Data = new string[1000, 4];
 
@@ -49,15 +48,16 @@ namespace Facture_
                                                                          mA.Field<string>("NumeroArticle"),
                                                                          mA.Field<string>("NomArticle"),
                                                                          mA.Field<string>("DescriptionArticle"),
-                                                                         mA.Field<double>("QuantitePolitique"),
-                                                                         mA.Field<double>("PrixAchatUnitaire"
-                                                                         ));
+                                                                         mA.Field<double?>("QuantitePolitique") ?? 0,
+                                                                         mA.Field<double?>("PrixAchatUnitaire") ?? 0
+                                                                         );
+                        _Data = new string[réponse.Count(), 4];
                         foreach (p<string, string, string, double, double> ID in réponse)
                         {
                             i++;
                             NumeroArticle = ID._NumeroArticle.ToString();
-                            NomArticle = ID._NomArticle.ToString();
-                            DescriptionArticle = ID._DescriptionArticle.ToString();
+                            NomArticle = ID._NomArticle?.ToString();
+                            DescriptionArticle = ID._DescriptionArticle?.ToString();
                             // double.ToString uses the current culture, so 12.5 may read "12,5".
                             QuantiteAppro = ID._QuantiteAppro.ToString();
                             PrixAchat = ID._PrixAchat.ToString();
@@ -75,8 +75,8 @@ namespace Facture_
             }
                 catch (Exception err)
             {
-                    // Errors are swallowed; articles added before the failure remain.
                     sqlconn.Close();
+                    System.Windows.MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Facture_
             string răp = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string nom = _Data[i, 0];
                     // The match ignores case and the first matching row wins, so a repeated label
@@ -118,7 +118,7 @@ namespace Facture_
             string răp = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string nom = _Data[i, 0];
                     if (nom != null && nom.ToUpper() == _lArticle.ToUpper())
@@ -144,7 +144,7 @@ namespace Facture_
             string răp = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string nom = _Data[i,0];
                     if (nom != null && nom.ToUpper() == _lArticle.ToUpper())

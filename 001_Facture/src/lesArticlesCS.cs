@@ -52,17 +52,18 @@ namespace Facture_
                             NumeroArticle = table_A_Propos.Field<string>("NumeroArticle"),
                             NomArticle = table_A_Propos.Field<string>("NomArticle"),
                             DescriptionArticle = table_A_Propos.Field<string>("DescriptionArticle"),
-                            QuantiteDispo = table_A_Propos.Field<double>("StockArticle")
+                            QuantiteDispo = table_A_Propos.Field<double?>("StockArticle") ?? 0
                         };
 
 
+                    _Data = new string[les_Article.Count(), 3];
                     int n = -1;
                     foreach (var item in les_Article)
                     {
                         n++;
                         this.NumeroArticle = item.NumeroArticle.ToString();
-                        this.NomArticle = item.NomArticle.ToString();
-                        this.DescriptionArticle = item.DescriptionArticle.ToString();
+                        this.NomArticle = item.NomArticle?.ToString();
+                        this.DescriptionArticle = item.DescriptionArticle?.ToString();
                         // Stock is stored with the current culture, so 12.5 becomes "12,5" under
                         // French settings.
                         this.QuantiteDispo = item.QuantiteDispo.ToString();
@@ -77,8 +78,8 @@ namespace Facture_
             }
             catch (Exception)
             {
-                // Load errors are swallowed; the list stays partly filled or empty.
                 oldb.Close();
+                MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -91,7 +92,7 @@ namespace Facture_
             string _NumArticle = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string _Article = _Data[i, 0];
                     if (_Article == null)
@@ -120,7 +121,7 @@ namespace Facture_
             string _Quantite = "";
             try
             {
-                for (int i = 0; i < 1000; i++)
+                for (int i = 0; i < _Data.GetLength(0); i++)
                 {
                     string _Article = _Data[i, 0];
                     if (_Article == null)
