@@ -128,8 +128,8 @@ namespace Facture_
                 lbNomSociete.Content = tbNomS.Text.ToUpper();
                 if (tbRaisonS.Text != "")
                 {
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
                 string gs = (tbGSMS.Text != "") ? ", GMS : " + tbGSMS.Text : "";
                 string fx = (tbFaxS.Text != "") ? ", Fax : " + tbFaxS.Text : "";
@@ -315,7 +315,7 @@ namespace Facture_
                         letes += "0";
                     }
                     lenumf = (int.Parse(lenum) - 1).ToString(letes);
-                    lenumf = lenumf != "-1" ? lenumf : "0";
+                    lenumf = !lenumf.StartsWith("-") ? lenumf : 0.ToString(letes);
                 }
                 else
                 {
@@ -332,7 +332,7 @@ namespace Facture_
                         letes += "0";
                     }
 
-                    lenumf = lenum.Substring(0, t) + (int.Parse(lenum.Substring(t, tt - t)) - 1).ToString(letes);
+                    lenumf = lenum.Substring(0, t) + Math.Max(int.Parse(lenum.Substring(t, tt - t)) - 1, 0).ToString(letes);
                 }
             }
             catch (Exception)
@@ -350,7 +350,7 @@ namespace Facture_
                 {
                     ChargerDB();
                     string numX = "";
-                    int lastNum = mesSortie.AsEnumerable().Select((num) => { return num.Field<int>("NumControle"); }).Max();
+                    int lastNum = mesSortie.AsEnumerable().Select((num) => { return num.Field<int>("NumControle"); }).DefaultIfEmpty().Max();
                     var rq1 = (from num in mesSortie.AsEnumerable()
                                where num.Field<int>("NumControle") == lastNum
                                select new q<string>(num.Field<string>("NumeroSortie")));
@@ -445,9 +445,10 @@ namespace Facture_
                 btEnregistrer.IsEnabled = true;
                 btImprimer.IsEnabled = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 Conn.Close();
+                MessageBox.Show(ex.Message, "Facture+ : Modification sortie", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -496,7 +497,7 @@ namespace Facture_
                 _transact = Conn.BeginTransaction();
 
                 string cmd = "", numSrt = "'" + tbNumeroSortie.Text.Replace("'", "''") + "'";
-                _numReference = (_numReference != "") ? "'" + _numReference.Replace("'", "''") + "'" : numSrt;
+                string refSrt = (_numReference != "") ? "'" + _numReference.Replace("'", "''") + "'" : numSrt;
 
                 if (laManip != 'D')
                 {
@@ -537,16 +538,18 @@ namespace Facture_
 
                     if (laManip == 'U')
                     {
-                        cmd = "update tb_SortieStock set NumeroSortie=" + numSrt + ", NumeroAcquereur=" + _numCli + ", Acquereur=" + _clieSrt + ", DateSortie=" + _dateSrt + ", DateLivraison=" + _dateLivr + ", RefBonCmd=" + _obssSrt + ", ChargerLogistique=" + _chauSrt + ", Observation=" + _crediSrt + " where NumeroSortie=" + _numReference + "; ";
+                        cmd = "update tb_SortieStock set NumeroSortie=" + numSrt + ", NumeroAcquereur=" + _numCli + ", Acquereur=" + _clieSrt + ", DateSortie=" + _dateSrt + ", DateLivraison=" + _dateLivr + ", RefBonCmd=" + _obssSrt + ", ChargerLogistique=" + _chauSrt + ", Observation=" + _crediSrt + " where NumeroSortie=" + refSrt + "; ";
                     }
                 }
                 if (laManip == 'D')
                 {
-                    string cmdd = "delete from tb_LigneSortie where NumeroSortie=" + _numReference + "; ";
+                    MyAdapter.SelectCommand = new OleDbCommand(" select * from tb_LigneSortie; ", Conn, _transact);
+                    mesLigneSortie.Clear(); MyAdapter.Fill(dsSortie, "tb_LigneSortie");
+                    string cmdd = "delete from tb_LigneSortie where NumeroSortie=" + refSrt + "; ";
                     OleDbCommand CLigne = new OleDbCommand(cmdd, Conn, _transact);
                     CLigne.ExecuteNonQuery();
 
-                    cmd = "delete from tb_SortieStock where NumeroSortie=" + _numReference + "; ";
+                    cmd = "delete from tb_SortieStock where NumeroSortie=" + refSrt + "; ";
                 }
                 OleDbCommand _Ligne = new OleDbCommand(cmd, Conn, _transact);
                 _Ligne.ExecuteNonQuery();
@@ -655,7 +658,7 @@ namespace Facture_
                             if (isFound)
                             {
                                 codeA = "'" + codeA.Replace("'", "''") + "'";
-                                string qtecalcul = (float.Parse(QntT) - float.Parse(QntA)).ToString().Replace(",", ".");
+                                string qtecalcul = (float.Parse(QntT, System.Globalization.CultureInfo.InvariantCulture) - float.Parse(QntA, System.Globalization.CultureInfo.InvariantCulture)).ToString().Replace(",", ".");
 
 
                                 string cmd = "update tb_LigneSortie set NumeroLigne=" + _codeA + ", NumeroArticle =" + numA + ", NomArticle =" + nomA + ", NumeroLot =" + _LotA + ", DateFabrication =" + _dtFab + ", DatePeremption =" + _dtPer + ", Quantite =(Quantite - " + qtecalcul + "), NumeroSortie =" + _numSrt + " where NumeroLigne=" + codeA + " and NumControle=" + Clef + " and NumeroSortie =" + numSrt + ";";
@@ -710,7 +713,7 @@ namespace Facture_
                                 string numSrt = "'" + dr["NumeroSortie"].ToString().Replace("'", "''") + "'";
                                 string nomA = dr["NomArticle"].ToString(); string numA = "'" + dr["NumeroArticle"].ToString().Replace("'", "''") + "'";
                                 string _numRef = "'" + _article.Quel_RefLo(nomA).Replace("'", "''") + "'";
-                                string QntT = dr["Quantite"].ToString();
+                                string QntT = dr["Quantite"].ToString().Replace(",", ".");
 
                                 string cmd = "delete from tb_LigneSortie where NumeroLigne =" + codeA + " and NumeroSortie =" + numSrt + " and NumControle =" + Clef + ";";
                                 OleDbCommand _Ligne = new OleDbCommand(cmd, Conn, _transact);
@@ -732,7 +735,7 @@ namespace Facture_
                     var rqf = mesLigneSortie.AsEnumerable().Where(mlst => mlst.Field<string>("NumeroSortie") == tbNumeroSortie.Text);
                     foreach (DataRow dr in rqf.AsEnumerable())
                     {
-                        string numA = dr["NumeroArticle"].ToString().Replace("'", "''"); string QntA = dr["Quantite"].ToString();
+                        string numA = dr["NumeroArticle"].ToString().Replace("'", "''"); string QntA = dr["Quantite"].ToString().Replace(",", ".");
                         if (numA != "" && QntA != "")
                         {
                             string nomA = dr["NomArticle"].ToString();
@@ -902,7 +905,7 @@ namespace Facture_
 
         private void tb_GotFocus(object sender, RoutedEventArgs e)
         {
-            _numReference = (tbNumeroSortie.Text != "") ? tbNumeroSortie.Text : _numReference;
+            _numReference = (tbNumeroSortie.Text != "" && _manip != 'U') ? tbNumeroSortie.Text : _numReference;
         }
 
         private void tbRecherche_GotFocus(object sender, RoutedEventArgs e)
@@ -1078,8 +1081,9 @@ namespace Facture_
                     m_PrintDialog.PrintDocument(idpSource.DocumentPaginator, "Impression sortie N°: " + tbNumeroSortie.Text);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Facture+ : Impression", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -1094,8 +1098,8 @@ namespace Facture_
 
                 if (nbrePG > 0)
                 {
-                    string[] drvd = new string[200]; string[] drQ = new string[200]; string[] drQA = new string[200]; string[] drQC = new string[200];
-                    string[] _artl = new string[200]; string[] _lotA = new string[200]; string[] _DtFA = new string[200]; string[] _DtPA = new string[200];
+                    string[] drvd = new string[nbrePG + 20]; string[] drQ = new string[nbrePG + 20]; string[] drQA = new string[nbrePG + 20]; string[] drQC = new string[nbrePG + 20];
+                    string[] _artl = new string[nbrePG + 20]; string[] _lotA = new string[nbrePG + 20]; string[] _DtFA = new string[nbrePG + 20]; string[] _DtPA = new string[nbrePG + 20];
                     int parcours = 0;
                     foreach (DataRow dre in newLigneSortie.AsEnumerable())
                     {
