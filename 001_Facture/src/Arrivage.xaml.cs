@@ -93,10 +93,9 @@ namespace Facture_
                 {
                     // The first four characters become the label and the text after the separator
                     // at index 4 becomes the tooltip. For example, "ABCD XYZ" gives "ABCD" and
-                    // "XYZ". Text shorter than five characters throws and is reported by the
-                    // catch.
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    // "XYZ". A text of five characters or fewer gets no tooltip.
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
 
 
@@ -299,6 +298,9 @@ namespace Facture_
             try
             {
                 tbNumeroReference.Text = "";
+                // A reference remembered from the arrival shown before is dropped, so it is not
+                // taken as this new arrival's key.
+                _numReference = "";
                 // The box is emptied first, so this loads tb_LotArticle's columns under an empty
                 // reference. That gives the grid its schema for a new arrival.
                 string requetSql = " select * from tb_LotArticle where NumeroReference='" + tbNumeroReference.Text + "'; ";
@@ -425,8 +427,9 @@ namespace Facture_
                 string numRef = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
                 // _numReference holds the reference as it was before editing, captured when the
                 // box gets focus. UPDATE and DELETE must target that key even if the user has
-                // typed a new one. It is quoted here and cleared after a successful pass.
-                _numReference = _numReference != "" ? "'" + _numReference.Replace("'", "''") + "'" : numRef;
+                // typed a new one. It is quoted into numRefAvant, so a failed pass leaves it as it
+                // was for the retry, and it is cleared after a successful pass.
+                string numRefAvant = _numReference != "" ? "'" + _numReference.Replace("'", "''") + "'" : numRef;
 
 
                 if (laManip != 'D')
@@ -452,7 +455,7 @@ namespace Facture_
                     if (laManip == 'U')
                     {
                         requetSql = "update tb_Arrivage set NumeroReference=" + numRef + ", NumeroFournisseur=" + _no_fournisseur + ", Fournisseur=" + _fournisseur + ", DateArrivage=" + _dateArrivage
-                                    + ", ValeurArrivage=" + _valeurArrivage + ", ChargerTransit=" + _chargerTransit + ", ChargerLogistique=" + _chargerLogistique + ", Observation=" + _observation + " where NumeroReference=" + _numReference + "; ";
+                                    + ", ValeurArrivage=" + _valeurArrivage + ", ChargerTransit=" + _chargerTransit + ", ChargerLogistique=" + _chargerLogistique + ", Observation=" + _observation + " where NumeroReference=" + numRefAvant + "; ";
                         msgManip = "Modification validée avec succès...";
                     }
                 }
@@ -460,11 +463,17 @@ namespace Facture_
                 // Lots are deleted before their arrival header, inside the same transaction.
                 if (laManip == 'D')
                 {
-                    string requetSql_2 = "delete from tb_LotArticle where NumeroReference=" + _numReference + "; ";
+                    // The lot cache is reloaded first, so the lots saved or changed since ChargerDB
+                    // are the ones whose stock MiseAJourQuantite takes back.
+                    mesLotsArrivage.Clear();
+                    MyAdapter.SelectCommand = new OleDbCommand(" select * from tb_LotArticle; ", Conn, _transact);
+                    MyAdapter.Fill(dsArrivage, "tb_LotsArrivage");
+
+                    string requetSql_2 = "delete from tb_LotArticle where NumeroReference=" + numRefAvant + "; ";
                     OleDbCommand cmd_1 = new OleDbCommand(requetSql_2, Conn, _transact);
                     cmd_1.ExecuteNonQuery();
 
-                    requetSql = "delete from tb_Arrivage where NumeroReference=" + _numReference + "; ";
+                    requetSql = "delete from tb_Arrivage where NumeroReference=" + numRefAvant + "; ";
                     msgManip = "Arrivage supprimé avec succès...";
                 }
 
@@ -474,12 +483,12 @@ namespace Facture_
                 cmd.ExecuteNonQuery();
 
                 // MiseAJourQuantite runs on the open transaction and is the one that commits or
-                // rolls it back.
-                MiseAJourQuantite(laManip);
+                // rolls it back. The remembered key is kept for a retry unless it committed.
+                bool valide = MiseAJourQuantite(laManip);
 
                 Conn.Close();
 
-                _numReference = "";
+                if (valide) _numReference = "";
             }
             catch (Exception ex)
             {
@@ -489,7 +498,7 @@ namespace Facture_
             }
         }
 
-        public void MiseAJourQuantite(char laManip)
+        public bool MiseAJourQuantite(char laManip)
         {
             try
             {
@@ -636,9 +645,10 @@ namespace Facture_
 
                                 // _qtmofif is old minus new, and it is subtracted below, so the
                                 // stock moves by new minus old. For example, old 10 and new 14
-                                // give -4, and QtActuelle - (-4) adds 4. The comma is swapped for
-                                // a dot so the SQL literal parses.
-                                string _qtmofif = (float.Parse(_qtReel_old) - float.Parse(_qtReel)).ToString().Replace(",", ".");
+                                // give -4, and QtActuelle - (-4) adds 4. Both quantities carry a
+                                // dot, so they are parsed invariantly, and the comma of the result
+                                // is swapped for a dot so the SQL literal parses.
+                                string _qtmofif = (float.Parse(_qtReel_old, CultureInfo.InvariantCulture) - float.Parse(_qtReel, CultureInfo.InvariantCulture)).ToString().Replace(",", ".");
 
                                 // The WHERE clause uses the stored reference, lot number and
                                 // article, so a changed reference or lot number updates the row in
@@ -719,7 +729,7 @@ namespace Facture_
                                 string _numArticle = "'" + mesLotsArchive["NumeroArticle"].ToString().Replace("'", "''") + "'";
                                 // The stock loses what is left of the lot (QtActuelle), not the
                                 // quantity received.
-                                string _qtActuelle = NombreSql(mesLotsArchive["QtActuelle"].ToString());
+                                string _qtActuelle = NombreSql(mesLotsArchive["QtActuelle"].ToString().Replace(",", "."));
                                 string _numLot = "'" + mesLotsArchive["NumeroLot"].ToString().Replace("'", "''") + "'";
                                 string _numReference = "'" + mesLotsArchive["NumeroReference"].ToString().Replace("'", "''") + "'";
 
@@ -739,9 +749,9 @@ namespace Facture_
 
                 if (laManip == 'D')
                 {
-                    // Stock is reduced from the lot rows cached by ChargerDB. The database lots
-                    // were already deleted earlier in this transaction, so they cannot be read
-                    // back here.
+                    // Stock is reduced from the lot rows ManipArrivage reloaded just before deleting
+                    // them. The database lots were already deleted earlier in this transaction, so
+                    // they cannot be read back here.
                     EnumerableRowCollection<DataRow> mesLotsArr = from mlarr in mesLotsArrivage.AsEnumerable()
                                                                   where mlarr.Field<string>("NumeroReference") == tbNumeroReference.Text
                                                                   select mlarr;
@@ -749,7 +759,7 @@ namespace Facture_
                     foreach (DataRow mesSup in mesLotsArr.AsEnumerable())
                     {
                         string _numArticle = mesSup["NumeroArticle"].ToString();
-                        string _qtActuelle = mesSup["QtActuelle"].ToString();
+                        string _qtActuelle = mesSup["QtActuelle"].ToString().Replace(",", ".");
 
                         if (_numArticle != "" && _qtActuelle != "")
                         {
@@ -774,15 +784,16 @@ namespace Facture_
                 {
                     _transact.Rollback();
                 }
-
+                return ok;
             }
             catch (Exception ex)
             {
-                // The exception is handled here and not rethrown, so ManipArrivage carries on,
-                // closes the connection and resets _numReference.
+                // The exception is handled here and not rethrown, so ManipArrivage carries on and
+                // closes the connection, keeping _numReference for a retry.
                 _transact.Rollback();
                 msgManip = "Cela peut arriver si un type de données n'est pas correct ou que les références de l’arrivage existent déjà. Vérifiez vos données et réessayez…";
                 MessageBox.Show(ex.Message, "Facture+ : Mise à jour stock", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 
@@ -926,9 +937,9 @@ namespace Facture_
 
         private void tb_GotFocus(object sender, RoutedEventArgs e)
         {
-            // This records the reference shown when the box is entered, so later typing does not
-            // lose the key of the stored arrival.
-            _numReference = tbNumeroReference.Text != "" ? tbNumeroReference.Text : _numReference;
+            // This records the reference shown when the box is first entered, so later typing,
+            // or coming back to the box after it, does not lose the key of the stored arrival.
+            _numReference = _numReference == "" ? tbNumeroReference.Text : _numReference;
         }
 
         private void tbNomS_TextChanged(object sender, TextChangedEventArgs e)
