@@ -213,10 +213,9 @@ namespace Facture_
                 if (tbRaisonS.Text != "")
                 {
                     // The first four characters are shown as the legal form and the rest after the
-                    // fifth as its tooltip. A text shorter than five characters throws, and the
-                    // labels after this point keep their old content.
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    // fifth as its tooltip. A shorter text is shown whole, with no tooltip.
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
                 string gsm = tbGSMS.Text != "" ? ", GMS : " + tbGSMS.Text : "";
                 string fax = tbFaxS.Text != "" ? ", Fax : " + tbFaxS.Text : "";
@@ -289,8 +288,9 @@ namespace Facture_
 
                     // The last deposit has the highest number (IncrementNum keeps the width, so the
                     // text order is the number order); tb_Consigne holds one row per line. If it
-                    // is empty, Last throws and the catch leaves the screen unchanged.
-                    test = mesConsignes.AsEnumerable().Select(num => num.Field<string>("NumeroConsigne")).OrderBy(num => num).Last();
+                    // is empty, the last number is "": IncrementNum shows its message and the
+                    // number is left blank to be typed.
+                    test = mesConsignes.AsEnumerable().Select(num => num.Field<string>("NumeroConsigne")).OrderBy(num => num).DefaultIfEmpty("").Last();
                     tbNumeroConsigne.Text = IncrementNum(test);
                 }
                 else { tbNumeroConsigne.Text = ""; }
@@ -517,10 +517,10 @@ namespace Facture_
                 string sqlQuery = "";
 
                 string numeroCMD = "'" + tbNumeroConsigne.Text.Replace("'", "''") + "'";
-                // _numReference is the number the stored rows are filed under, quoted here for
-                // SQL. It is cleared after a normal finish so the next operation starts from the
-                // number on screen.
-                _numReference = _numReference != "" ? "'" + _numReference + "'" : numeroCMD;
+                // _numReference is the number the stored rows are filed under, quoted here into a
+                // local for SQL so a failed save leaves it as it was. It is cleared after a normal
+                // finish so the next operation starts from the number on screen.
+                string numReference = _numReference != "" ? "'" + _numReference + "'" : numeroCMD;
                 string numLigne = "", numArt = "", nomAr = "", qntArt = "", garantA = "";
 
                 if (laManip != 'D')
@@ -623,7 +623,7 @@ namespace Facture_
                                     // to both the line and the stock. Old 10, new 7 gives 3: the
                                     // line becomes 10 - 3 = 7 and stock gains 3. New 12 gives -2:
                                     // the line becomes 12 and stock loses 2.
-                                    float difqt = float.Parse(qtchange) - float.Parse(qntArt);
+                                    float difqt = float.Parse(qtchange, CultureInfo.InvariantCulture) - float.Parse(qntArt, CultureInfo.InvariantCulture);
 
                                     qtchange = NombreSql(difqt.ToString().Replace(",", "."));
 
@@ -697,14 +697,19 @@ namespace Facture_
 
                 if (laManip == 'D')
                 {
+                    // The returned quantities come from the stored lines, read in this transaction
+                    // just before they are deleted, not from the cache of the last ChargerDB.
+                    if (dsConsigne.Tables.Contains("_supLng")) dsConsigne.Tables["_supLng"].Clear();
+                    MyAdapter.SelectCommand = new OleDbCommand("select * from tb_Consigne where NumeroConsigne=?; ", Conn, _transact);
+                    MyAdapter.SelectCommand.Parameters.AddWithValue("@NumeroConsigne", tbNumeroConsigne.Text);
+                    MyAdapter.Fill(dsConsigne, "_supLng");
+
                     sqlQuery = "delete from tb_Consigne where NumeroConsigne=?; ";
                     OleDbCommand _MyCMD = new OleDbCommand(sqlQuery, Conn, _transact);
                     _MyCMD.Parameters.AddWithValue("@NumeroConsigne", tbNumeroConsigne.Text);
                     _MyCMD.ExecuteNonQuery();
 
-                    // The returned quantities come from mesConsignes as it was at the last
-                    // ChargerDB, not from the rows just deleted.
-                    var lstCMD = from mlst in mesConsignes.AsEnumerable() where mlst.Field<string>("NumeroConsigne") == tbNumeroConsigne.Text select mlst;
+                    var lstCMD = from mlst in dsConsigne.Tables["_supLng"].AsEnumerable() select mlst;
                     foreach (DataRow supLcmd in lstCMD.AsEnumerable())
                     {
                         nomAr = supLcmd["NomArticle"].ToString();

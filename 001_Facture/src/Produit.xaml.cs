@@ -117,8 +117,8 @@ namespace Facture_
 
                 if (tbRaisonS.Text != "")
                 {
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, (tbRaisonS.Text.Length - 5));
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
 
                 string lagsm = tbGSMS.Text != "" ? ", GMS : " + tbGSMS.Text : "";
@@ -284,7 +284,7 @@ namespace Facture_
                 if (IsNumeric(lenum))
                 {
                     var comg = int.Parse(lenum) + 1;
-                    _resultat = comg.ToString();
+                    _resultat = comg.ToString(new string('0', lenum.Length));
                 }
                 else
                 {
@@ -294,7 +294,7 @@ namespace Facture_
                         if (!char.IsDigit(_cara))
                             _rangInc += 1;
                     }
-                    _resultat = lenum.Substring(0, _rangInc) + (int.Parse(lenum.Substring(_rangInc, (_lgrTotal - _rangInc))) + 1).ToString();
+                    _resultat = lenum.Substring(0, _rangInc) + (int.Parse(lenum.Substring(_rangInc, (_lgrTotal - _rangInc))) + 1).ToString(new string('0', _lgrTotal - _rangInc));
 
                 }
             }
@@ -311,7 +311,7 @@ namespace Facture_
             return double.TryParse(leNombre, NumberStyles.Float, CultureInfo.InvariantCulture, out _valeur) ? leNombre : "'" + leNombre.Replace("'", "''") + "'";
         }
 
-        public void ManipProduit(char laManip)
+        public bool ManipProduit(char laManip)
         {
             try
             {
@@ -353,7 +353,8 @@ namespace Facture_
                 _Rotation = _Rotation != "" ? VerifNombre(_Rotation) : "0";
                 string _Observation = "'" + tbObservation.Text.Replace("'", "''") + "'";
                 string _NumeroLot = "'" + tbNumeroLot.Text.Replace("'", "''") + "'";
-                _LotRefbis = _LotRefbis != "" ? "'" + _LotRefbis.Replace("'", "''") + "'" : _NumeroLot;
+                // Quoted into a local, so a failed save leaves the remembered lot number unquoted.
+                string _LotRefSql = _LotRefbis != "" ? "'" + _LotRefbis.Replace("'", "''") + "'" : _NumeroLot;
                 string _NumeroReference = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
                 string _FournisseurLot = "'" + cbFournisseurLot.Text.Replace("'", "''") + "'";
                 string _DateArrivage = "'" + dpDateArrivage.Text.Replace("'", "''") + "'";
@@ -404,17 +405,18 @@ namespace Facture_
                 {
                     _requete = "update tb_Article set DateCreation=" + _DateCreation + ", NomArticle=" + _NomArticle + ", DescriptionArticle=" + _DescriptionArticle + ", TypeArticle=" + _TypeArticle + ", GestionLot=" + _GestionLot + ", PrixAchatUnitaire=" + _PrixAchatUnitaire + ", PrixRevientUnitaire=" + _PrixRevientUnitaire + ", PrixVenteUnitaire=" + _PrixVenteUnitaire + ", StockArticle=" + _StockArticle + ", StockSecurite=" + _StockSecurite + ", SeuilAlerteSotck=" + _SeuilAlerteSotck + ", PolitiqueAppro=" + _PolitiqueAppro + ", DateApproPolitique=" + _DateApproPolitique + ", QuantitePolitique=" + _QuantitePolitique + ", PolitiqueSortie=" + _PolitiqueSortie + ", DepotPrincipal=" + _DepotPrincipal + ", PhotoArticle=" + _PhotoArticle + ", Gestionnaire=" + _Gestionnaire + ", StatutArticle=" + _StatutArticle + ", Rotation=" + _Rotation + ", Observation=" + _Observation + " where NumeroArticle=" + _NumeroArticle + "; ";
 
-                    string reqModif = "update tb_LotArticle set Depot1=" + _Depot1 + ", Depot2=" + _Depot2 + ", Depot3=" + _Depot3 + ", Depot4=" + _Depot4 + "";
+                    string reqModif = "update tb_LotArticle set Depot1=" + _Depot1 + ", Depot2=" + _Depot2 + ", Depot3=" + _Depot3 + ", Depot4=" + _Depot4 + " where NumeroArticle=?";
                     OleDbCommand cmdModif = new OleDbCommand(reqModif, Conn, _transaction);
+                    cmdModif.Parameters.AddWithValue("@NumeroArticle", tbNumeroArticle.Text);
                     cmdModif.ExecuteNonQuery();
 
                     msgfAjout = "Modification effectuée avec succès...";
                 }
                 if (laManip == 'M')
                 {
-                    string _diffQtStock = (float.Parse(_QuatiteT) - float.Parse(_xQtReelle)).ToString().Replace(",", ".");
+                    string _diffQtStock = (float.Parse(_QuatiteT, CultureInfo.InvariantCulture) - float.Parse(_xQtReelle, CultureInfo.InvariantCulture)).ToString().Replace(",", ".");
 
-                    _requete = "update tb_LotArticle set NumeroLot=" + _NumeroLot + ", NumeroReference=" + _NumeroReference + ", FournisseurLot=" + _FournisseurLot + ", DateArrivage=" + _DateArrivage + ", DateFabrication=" + _DateFabrication + ", DatePeremption=" + _DatePeremption + ", DateAlertePeremp=" + _DateAlertePeremp + ", QtReelle=" + _QtReelle + ", QtTheorique=" + _QtTheorique + ", QtActuelle=(QtActuelle - " + _diffQtStock + "), StatutLot=" + _StatutLot + ", StockDepot1=(StockDepot1 - " + _diffQtStock + "), StockDepot2=" + _StockDepot2 + ", StockDepot3=" + _StockDepot3 + ", StockDepot4=" + _StockDepot4 + " where NumeroArticle=" + _NumeroArticle + " and NumeroReference=" + _NumeroReference + " and NumeroLot=" + _LotRefbis + "; ";
+                    _requete = "update tb_LotArticle set NumeroLot=" + _NumeroLot + ", NumeroReference=" + _NumeroReference + ", FournisseurLot=" + _FournisseurLot + ", DateArrivage=" + _DateArrivage + ", DateFabrication=" + _DateFabrication + ", DatePeremption=" + _DatePeremption + ", DateAlertePeremp=" + _DateAlertePeremp + ", QtReelle=" + _QtReelle + ", QtTheorique=" + _QtTheorique + ", QtActuelle=(QtActuelle - " + _diffQtStock + "), StatutLot=" + _StatutLot + ", StockDepot1=(StockDepot1 - " + _diffQtStock + "), StockDepot2=" + _StockDepot2 + ", StockDepot3=" + _StockDepot3 + ", StockDepot4=" + _StockDepot4 + " where NumeroArticle=" + _NumeroArticle + " and NumeroReference=" + _NumeroReference + " and NumeroLot=" + _LotRefSql + "; ";
 
                     string _reqProdModif = "update tb_Article set StockArticle = (StockArticle - " + _diffQtStock + ") where NumeroArticle =" + _NumeroArticle + ";";
                     OleDbCommand _cmdProdModif = new OleDbCommand(_reqProdModif, Conn, _transaction);
@@ -435,7 +437,7 @@ namespace Facture_
 
                 if (laManip == 'N')
                 {
-                    _requete = "update tb_LotArticle set StockDepot1=" + _StockDepot1 + ", StockDepot2=" + _StockDepot2 + ", StockDepot3=" + _StockDepot3 + ", StockDepot4=" + _StockDepot4 + " where NumeroArticle=" + _NumeroArticle + " and NumeroReference=" + _NumeroReference + " and NumeroLot=" + _LotRefbis + "; ";
+                    _requete = "update tb_LotArticle set StockDepot1=" + _StockDepot1 + ", StockDepot2=" + _StockDepot2 + ", StockDepot3=" + _StockDepot3 + ", StockDepot4=" + _StockDepot4 + " where NumeroArticle=" + _NumeroArticle + " and NumeroReference=" + _NumeroReference + " and NumeroLot=" + _LotRefSql + "; ";
 
                     string _ReferenceTransfert = "TF";
                     _ReferenceTransfert += DateTime.Today.Year.ToString().Length > 1 ? DateTime.Today.Year.ToString() : "0" + DateTime.Today.Year.ToString();
@@ -487,12 +489,14 @@ namespace Facture_
                 // After an add or a delete the reload shows the last article: its lots follow it.
                 if (laManip == 'I' || laManip == 'D') _numArticle = "";
                 ChargerProduit();
+                return true;
             }
             catch (Exception)
             {
                 Conn.Close();
                 msgfAjout = "Cela peut arriver si un type de données n'est pas correct..\nUn caractère à la place d'un entier par exemple";
                 MessageBox.Show("Erreur survenue lors de la mise jour de la base de données. \nVérifiez vos données...", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
             }
         }
 
@@ -559,12 +563,13 @@ namespace Facture_
             FlowDocument _doc = new FlowDocument();
             try
             {
-                string[] _depDep = new string[200];
-                string[] _depArr = new string[200];
-                string[] _proDes = new string[200];
-                string[] _qtTrans = new string[200];
-                string[] _ordo = new string[200];
-                string[] _datOp = new string[200];
+                // A page reads up to 19 rows past the transfers left, so the tables hold 20 more.
+                string[] _depDep = new string[_nbrLigneTotImpr + 20];
+                string[] _depArr = new string[_nbrLigneTotImpr + 20];
+                string[] _proDes = new string[_nbrLigneTotImpr + 20];
+                string[] _qtTrans = new string[_nbrLigneTotImpr + 20];
+                string[] _ordo = new string[_nbrLigneTotImpr + 20];
+                string[] _datOp = new string[_nbrLigneTotImpr + 20];
                 int _rangDetailTab = 0;
                 foreach (DataRow _lignRq in mesTransf.AsEnumerable())
                 {
@@ -940,12 +945,12 @@ namespace Facture_
                             int row = myNav.CurrentPosition;
                             int rowbis = myNavLot.CurrentPosition;
 
-                            ManipProduit('U');
+                            bool _enregistre = ManipProduit('U');
 
                             myNav.MoveCurrentToPosition(row);
                             myNavLot.MoveCurrentToPosition(rowbis);
                             MessageBox.Show(msgfAjout, "Facture+ : Modification produit", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                            btEnregistrer.IsEnabled = false;
+                            if (_enregistre) btEnregistrer.IsEnabled = false;
                         }
                     }
 
@@ -957,9 +962,9 @@ namespace Facture_
                         {
                             if (tbNumeroArticle.Text != "" && tbNomArticle.Text != "" && cbTypeArticle.Text != "")
                             {
-                                ManipProduit('I');
+                                bool _enregistre = ManipProduit('I');
                                 MessageBox.Show(msgfAjout, "Facture+ : Nouveau produit", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                                btEnregistrer.IsEnabled = false;
+                                if (_enregistre) btEnregistrer.IsEnabled = false;
                             }
                             else
                             {
@@ -1368,8 +1373,9 @@ namespace Facture_
                     MessageBox.Show("Vérifiez la quantité et/ou sélectionnez le dépôt destionation ou récepteur du produit", "Facture+ : Transfert entre dépôt", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Facture+ : Transfert entre dépôt", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
