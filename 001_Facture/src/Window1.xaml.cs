@@ -170,13 +170,13 @@ namespace Facture_
                 // Gestion de la ligne societe
                 imgLogo.ToolTip = (tbNomS.Text.ToUpper() + " " + tbRaisonS.Text);
                 lbNomSociete.Content = tbNomS.Text.ToUpper();
-                // The legal-form text needs at least five characters. The first four are shown and
-                // everything after the fifth becomes the tooltip, so "SARL au capital" shows
-                // "SARL" with "au capital" as tooltip. A shorter non-empty text stops the block.
+                // The first four characters of the legal form are shown and everything after the
+                // fifth becomes the tooltip, so "SARL au capital" shows "SARL" with "au capital" as
+                // tooltip. A text of five characters or fewer has no tooltip.
                 if (tbRaisonS.Text != "")
                 {
-                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, 4);
-                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Substring(5, tbRaisonS.Text.Length - 5);
+                    lbRaisonSociale.Content = tbRaisonS.Text.Substring(0, Math.Min(4, tbRaisonS.Text.Length));
+                    lbRaisonSociale.ToolTip = tbRaisonS.Text.Length > 5 ? tbRaisonS.Text.Substring(5) : "";
                 }
                 string tel1 = (tbGSMS.Text != "") ? ", GMS : " + tbGSMS.Text : "";
                 string fx = (tbFaxS.Text != "") ? ", Fax : " + tbFaxS.Text : "";
@@ -2374,9 +2374,9 @@ namespace Facture_
                 {
                 string lastNum = "";
                 // The next number follows the invoice with the highest NumControle, not the
-                // highest number text. Max throws on an empty table, which ends in the error
-                // message.
-                int num =  mesfactures.AsEnumerable().Select(num1 => num1.Field<int>("NumControle")).Max();
+                // highest number text. On an empty table no row matches, lastNum stays "" and
+                // IncrementNum shows its message and leaves the number blank to be typed.
+                int num =  mesfactures.AsEnumerable().Select(num1 => num1.Field<int>("NumControle")).DefaultIfEmpty().Max();
                 var lstNum = from num2 in mesfactures.AsEnumerable()
                              where num2.Field<int>("NumControle") == num
                              select new { NumFacture = num2.Field<string>("NumeroFacture") };
@@ -2463,7 +2463,7 @@ namespace Facture_
                 // amount, 8 invoice number.
                 SetCellValue(indexLigne, 0, (indexLigne + 1).ToString());
                 // Recuperation info du produit pour alimenter le reste de la ligne
-                foreach (DataRowView mesArt in dGItems.SelectedItems)
+                foreach (DataRowView mesArt in dGItems.SelectedItems.OfType<DataRowView>())
                 {
                     nomA = mesArt["NomArticle"].ToString();                    
                     rmA = mesArt["RemiseArticle"].ToString();
@@ -2681,6 +2681,11 @@ namespace Facture_
                 }
                 if (laManip == 'D')
                 {
+                    // The stored lines are read again before they are deleted, so MiseAJourQuantite
+                    // returns the saved quantities even after an edit in this session.
+                    mesLignefactures.Clear();
+                    MyAdapter.SelectCommand = Commande(" select * from tb_LigneFacture where NumeroFacture=?; ", _numReference);
+                    MyAdapter.Fill(dsFacturation, "tb_LigneFacture");
                     // Lines are deleted before their header.
                     string _sqlSupLf = "delete from tb_LigneFacture where NumeroFacture =?; ";
                     OleDbCommand cmd = Commande(_sqlSupLf, _numReference);
@@ -2691,10 +2696,11 @@ namespace Facture_
                 MyAdapter.SelectCommand = new OleDbCommand(_sqlFacture, Conn);
                 OleDbCommand myCommand = Commande(_sqlFacture, _valeursFacture.ToArray());
                 myCommand.ExecuteNonQuery();
-                MiseAJourQuantite(laManip);
+                // A save rolled back for a line without article or quantity keeps the old number and
+                // the line handling, so the line can be corrected and saved again.
+                bool valide = MiseAJourQuantite(laManip);
                 Conn.Close();                
-                _numReference = "";
-                manip = false;
+                if (valide) { _numReference = ""; manip = false; }
             }
             catch (Exception ex)
             {
@@ -2705,12 +2711,13 @@ namespace Facture_
         }
 
         // Mise à jour quantité produit
-        public void MiseAJourQuantite(char laManip)
+        public bool MiseAJourQuantite(char laManip)
         {
             // Writes the lines and moves the stock for the operation, then zeroes the stock of
             // service-type articles and commits. It must run inside the transaction ManipFacture
             // opened. A line without article number or quantity sets the message, stops the loop
-            // and rolls everything back, invoice header and credit writes included.
+            // and rolls everything back, invoice header and credit writes included. It returns
+            // true when it committed.
             bool _isOkAjout = true;
             string debSqlS = "", sqlUpAr = "", sqlS = "";
             OleDbCommand myCommand;
@@ -2891,10 +2898,10 @@ namespace Facture_
             if (laManip == 'D')
             {
 
-                // Deletion returns stock using mesLignefactures, the copy loaded by ChargerDB,
-                // matched on the number in the box. Lines missing from that copy move no stock.
+                // Deletion returns stock using mesLignefactures, read again by ManipFacture just
+                // before the lines of the deleted invoice were removed.
                 var leTampon = from mlft in mesLignefactures.AsEnumerable()
-                               where mlft.Field<string>("NumeroFacture") == tbNumFacture.Text
+                               where mlft.Field<string>("NumeroFacture") == _numReference
                                select mlft;
 
                 foreach (DataRow leT in leTampon)
@@ -2935,6 +2942,7 @@ namespace Facture_
             }
             else
                 _transact.Rollback();
+            return _isOkAjout;
         }
 
         // Commande paramétrée dans la transaction en cours
@@ -3467,9 +3475,10 @@ namespace Facture_
 
             // The row needs a generated container; a row with none, such as one not realised on
             // screen, makes this throw. The column is addressed by position in the DataRowView.
+            // The new-row placeholder, selected after the last line is deleted, is left alone.
             System.Windows.Controls.DataGridRow dgr = (System.Windows.Controls.DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(dGItems.Items[row]);
-            DataRowView drv = (DataRowView)dgr.Item;
-            drv[col] = valeur;
+            DataRowView drv = dgr.Item as DataRowView;
+            if (drv != null) drv[col] = valeur;
         }
 
 
