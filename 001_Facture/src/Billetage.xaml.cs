@@ -153,7 +153,7 @@ namespace Facture_
         private void tbNbr_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox tb = (TextBox)sender;
-            float _total = 0;
+            double _total = 0;
             string _dformat = "";
 
             // int.Parse decides validity, so an empty, decimal or out-of-int-range count is reset
@@ -242,8 +242,8 @@ namespace Facture_
             
             // Every denomination keeps its last amount, so the total is rebuilt from all twelve on
             // each edit. For example, 3 notes of 10 000 and 4 coins of 25 give 30 100, shown as
-            // "30 100 F CFA".
-            _total = _10M + _05M + _02M + _01M + _05C + _250 + _200 + _100 + _050 + _025 + _010 + _005;
+            // "30 100 F CFA". The sum is taken in double so totals past 16.7 million keep their units.
+            _total = (double)_10M + _05M + _02M + _01M + _05C + _250 + _200 + _100 + _050 + _025 + _010 + _005;
             _dformat = format(_total.ToString(), 0);
             tbTotal.Text = _total.ToString(_dformat) + " F CFA";
         }
@@ -422,11 +422,13 @@ namespace Facture_
                 else
                 {
                     _numBilletage = DecrementNum(_numBilletage);
+                    tbNum.Text = "N° " + _numBilletage;
                 }
             }
             catch (Exception )
             {
                 _numBilletage = DecrementNum(_numBilletage);
+                tbNum.Text = "N° " + _numBilletage;
                 // This restores the button if printing threw while it was hidden.
                 btImprimer.Visibility = Visibility.Visible;
             }
@@ -458,8 +460,8 @@ namespace Facture_
             }
             catch (Exception)
             {
-                // A failed save shows no message.
                 Conn.Close();
+                MessageBox.Show("Le numéro de billetage n'a pas pu être enregistré. \nVérifiez si la base n'est pas ouverte ailleurs ou un accès concurrentiel réseau", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
     }

@@ -78,6 +78,8 @@ namespace Facture_
 			catch (Exception)
 			{
 				Conn.Close();
+				myNav = CollectionViewSource.GetDefaultView(mesConfig);
+				myNavE = CollectionViewSource.GetDefaultView(mesEmp);
 				MessageBox.Show("Erreur survenue lors de la connexion à la base de données. \nVérifiez si elle n'est pas ouverte ailleurs ou un accès concurrentiel réseau", "Facture+ : Connexion à la base", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
@@ -85,13 +87,14 @@ namespace Facture_
 		{
 			return decimal.Parse(texte, NumberStyles.Number, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 		}
-		public void ManipExercice(Char laManip)
+		public bool ManipExercice(Char laManip)
 		{
 			try
 			{
 				String sql = "";
 				string tva;
 				List<string> valeurs = new List<string>();
+				DataRowView exoCourant = myNav.CurrentItem as DataRowView;
 				Conn.ConnectionString = StrConn;
 				Conn.Open();
 				OleDbTransaction Mytransaction = this.Conn.BeginTransaction();
@@ -122,7 +125,7 @@ namespace Facture_
 						",GestRetour=?,Proforma=?" +
 						" where ExerciceComptable =?";
 					valeurs.AddRange(new string[] { tbExercice.Text, cbDevise.Text, tbCompteFournisseur.Text, tbCompteAchat.Text, tbCompteClient.Text, tbCompteVente.Text,
-						tbErreur.Text, tbRetour.Text, tbProforma.Text, tbExercice.Text });
+						tbErreur.Text, tbRetour.Text, tbProforma.Text, exoCourant == null ? tbExercice.Text : exoCourant.Row["ExerciceComptable", DataRowVersion.Original].ToString() });
 					smgerreur = "Données comptables validées avec succès !!!";
 				}
 
@@ -141,14 +144,17 @@ namespace Facture_
 				}
 				MyTransCmd.ExecuteNonQuery();
 				Mytransaction.Commit();
+				if (laManip == 'U' && exoCourant != null) exoCourant.Row.AcceptChanges();
                 updateLogo = false;
 				Conn.Close();
+				return true;
 			}
 			catch (Exception)
 			{
 				Conn.Close();
 				smgerreur = "Cela peut arriver si un type de données n'est pas correct..\nUn caractère à la place d'un entier par exemple";
 				MessageBox.Show("Erreur survenue lors de la mise à jour de vos données. \nVérifiez vos données...", "Facture+ : Mise à jour base", MessageBoxButton.OK, MessageBoxImage.Hand);
+				return false;
 			}
 
 		}
@@ -160,6 +166,7 @@ namespace Facture_
 				string leLogin = tbLogin.Text.Replace("'", ""), nom = tbNomUtilisateur.Text, prenom = tbPrenom.Text,
 				pwd = tbPass.Text, privi = cbPrivilege.Text, conf, Priv, crea, listC, transD, prixAchat, prixvente, StockAjout, modifP, CAA;
 				List<string> valeurs = new List<string>();
+				DataRowView empCourant = myNavE.CurrentItem as DataRowView;
 
 				conf = ckbConfAcces.IsChecked == true ? "1" : "0";
 				Priv = ckbPriviAces.IsChecked == true ? "1" : "0";
@@ -195,7 +202,7 @@ namespace Facture_
 						",AcesCrea =" + crea + ",AcesListC =" + listC + ",AcesTransD =" + transD + ",AcesPrixAchat =" + prixAchat +
 						",AcesPrixVente =" + prixvente + ",AcesAjoutP =" + StockAjout + ",AcesModifP =" + modifP + ",AcesCA =" + CAA +
 						" where LoginEmploye =?";
-					valeurs.AddRange(new string[] { leLogin, nom, prenom, pwd, privi, leLogin });
+					valeurs.AddRange(new string[] { leLogin, nom, prenom, pwd, privi, empCourant == null ? leLogin : empCourant.Row["LoginEmploye", DataRowVersion.Original].ToString() });
 					smgerreur0 = "Données utilisateur validées avec succès !!!";
 				}
 				//suppression
@@ -213,6 +220,7 @@ namespace Facture_
 				}
 				MyTransCmd.ExecuteNonQuery();
 				Mytransaction.Commit();
+				if (laManip == 'U' && empCourant != null) empCourant.Row.AcceptChanges();
 				Conn.Close();
 			}
 			catch (Exception)
@@ -368,18 +376,22 @@ namespace Facture_
 					if (result == MessageBoxResult.Yes)
 					{
 						new OleDbCommandBuilder(MyAdapter);
+						bool logoOk = true;
 
 						tbL_change = mesParam.GetChanges(DataRowState.Modified);
 
 						if (tbL_change != null && !tbL_change.HasErrors)
 						{
 							MyAdapter.Update(tbL_change);
-							ManipExercice('L');
+							logoOk = ManipExercice('L');
 						}
 						dsConfig.AcceptChanges();
 
-						string m = "Données validées avec succès !!!";
-						MessageBox.Show(m, "Facture+ : Identification de la société", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+						if (logoOk)
+						{
+							string m = "Données validées avec succès !!!";
+							MessageBox.Show(m, "Facture+ : Identification de la société", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+						}
 					}
 				}
                 else if (updateLogo)

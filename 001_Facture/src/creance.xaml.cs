@@ -310,15 +310,14 @@ namespace Facture_
                 _leCA = 0;
                 foreach (DataRow _CAFact in mesCre.AsEnumerable())
                 {
-                    // Dots become commas so the text parses under a culture whose decimal
-                    // separator is a comma.
-                    float _magazon = float.Parse(_CAFact["MontantFacture"].ToString().Replace('.', ','));
-                    float _frm = float.Parse(_CAFact["TVA"].ToString().Replace('.', ','));
+                    // The numbers' text comes from the current culture, so it is parsed with it.
+                    double _magazon = double.Parse(_CAFact["MontantFacture"].ToString());
+                    double _frm = double.Parse(_CAFact["TVA"].ToString());
                     // Turnover per invoice is amount plus VAT minus discount, both as percentages
                     // of the amount before VAT. Example: 1000, 18 and 5 add 1180 - 50 = 1130 to
                     // the total.
                     _frm *= _magazon / 100;
-                    float _TM = float.Parse(_CAFact["RemiseGenerale"].ToString().Replace('.', ','));
+                    double _TM = double.Parse(_CAFact["RemiseGenerale"].ToString());
                     _TM *= _magazon / 100;
                     _leCA += (_magazon + _frm - _TM);
                 }
@@ -684,9 +683,9 @@ namespace Facture_
                     i++;cellNTextT = i.ToString();
                     cellFTextT = _infoFact["NumeroFacture"].ToString();
                     cellCTextT = _infoFact["Client"].ToString();
-                    float mt = float.Parse(_infoFact["MontantFacture"].ToString().Replace('.', ','));
-                    float tx = float.Parse(_infoFact["TVA"].ToString().Replace('.', ','));
-                    float rm = float.Parse(_infoFact["RemiseGenerale"].ToString().Replace('.', ','));
+                    double mt = double.Parse(_infoFact["MontantFacture"].ToString());
+                    double tx = double.Parse(_infoFact["TVA"].ToString());
+                    double rm = double.Parse(_infoFact["RemiseGenerale"].ToString());
                     // The discount is left blank when it is zero.
                     cellTVATextT = tx.ToString();cellRemTextT = (rm != 0) ? rm.ToString() + "%" : "";
                     // TVA and discount texts were taken from the rates above, so the TVA column
