@@ -496,9 +496,9 @@ namespace Facture_
             {
                 if (IsNumeric(lenum))
                 {
-                    // A purely numeric value drops its leading zeros: "0041" gives "42".
+                    // A purely numeric value keeps its width: "0041" gives "0042".
                     int number = int.Parse(lenum)+1;
-                    result = number.ToString();
+                    result = number.ToString(new string('0', lenum.Length));
                 }
                 else
                 {
@@ -514,9 +514,9 @@ namespace Facture_
                     }
 
                     // This assumes all non-digits come before the digits, as in "CL0041": cmp = 2,
-                    // prefix "CL", 41 + 1 gives "CL42", so leading zeros are lost. With "A1B2",
+                    // prefix "CL", 41 + 1 gives "CL0042", keeping the width. With "A1B2",
                     // "B2" fails to parse, the message shows and "" is returned.
-                    result=lenum.Substring(0, cmp) + (int.Parse(lenum.Substring(cmp, numberNot - cmp))+1).ToString();
+                    result=lenum.Substring(0, cmp) + (int.Parse(lenum.Substring(cmp, numberNot - cmp))+1).ToString(new string('0', numberNot - cmp));
                 }
                  
             }

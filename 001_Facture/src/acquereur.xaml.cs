@@ -317,7 +317,7 @@ namespace Facture_
                 if (IsNumeric(lenum))
                 {
                     var somme = int.Parse(lenum) + 1;
-                    newnum = somme.ToString();
+                    newnum = somme.ToString(new string('0', lenum.Length));
                 }
                 else
                 {
@@ -334,7 +334,7 @@ namespace Facture_
                         }
                     }
                     newnum = lenum.Substring(0, indexString) +
-                             (int.Parse(lenum.Substring(indexString, lngEntrée - indexString)) + 1);
+                             (int.Parse(lenum.Substring(indexString, lngEntrée - indexString)) + 1).ToString(new string('0', lngEntrée - indexString));
                 }
             }
             catch (Exception)

@@ -237,15 +237,15 @@ namespace Facture_
             {
                 // A value beyond the int range fails IsNumeric, reaches the else branch with cpt
                 // 0, and fails to parse there too.
-                if (IsNumeric(lenum)) { int num = int.Parse(lenum) + 1; returnNum = num.ToString(); }
+                if (IsNumeric(lenum)) { int num = int.Parse(lenum) + 1; returnNum = num.ToString(new string('0', lenum.Length)); }
                 else 
                 {
                     int cpt = 0; int lalong = lenum.Length;
                     foreach (Char c in lenum) { if (!Char.IsDigit(c)) { cpt++; } }
                     // Counts every non-digit as prefix, so this expects letters first and digits
-                    // after. "FR009" gives cpt 2 and returns "FR10", losing the leading zeros. Any
+                    // after. "FR009" gives cpt 2 and returns "FR010", keeping the width. Any
                     // other layout makes int.Parse throw, and "" is returned after the message.
-                    returnNum = lenum.Substring(0, cpt) + (int.Parse(lenum.Substring(cpt, (lalong - cpt))) + 1).ToString();
+                    returnNum = lenum.Substring(0, cpt) + (int.Parse(lenum.Substring(cpt, (lalong - cpt))) + 1).ToString(new string('0', lalong - cpt));
                 }
             }
             catch (Exception) { MessageBox.Show("Vous ne pouvez pas avoir des numéros automatiques avec ce type de numéro...\n--------------\nDésactivez cela dans les paramètres", "Facture+ : Numéro automatique", MessageBoxButton.OK, MessageBoxImage.Error); }
