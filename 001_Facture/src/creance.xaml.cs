@@ -308,6 +308,8 @@ namespace Facture_
                 dGFactures.ItemsSource = mesCre.AsDataView(); //affectation du résultat de la requete à la datagrid
                  //----Boucle de calcul les CA
                 _leCA = 0;
+                // Product and client listings have no invoice columns, so they add no turnover.
+                if (mesCre.Columns.Contains("MontantFacture"))
                 foreach (DataRow _CAFact in mesCre.AsEnumerable())
                 {
                     // The numbers' text comes from the current culture, so it is parsed with it.
