@@ -56,7 +56,7 @@ namespace upgradeDB
                 string sql5 = "alter table tb_Proforma add constraint PrimaryKey primary key(NumeroFacture); ";
                 // SupprimerIndexPrimarykey Proforma lignes
                 string sql6 = "drop index PrimaryKey on tb_LigneProforma; ";
-                // [NomTable] Ajout Index de la cleprimaireary  de Proforma lignes
+                // [NomTable] Ajout Index de la cleprimaire de Proforma lignes
                 string sql7 = "alter table tb_LigneProforma add constraint PrimaryKey primary key(NumeroLigne, NumeroFacture,	NumControle)";
                 // [NomTable] Modification d'une colonne par type 
                 string sql8 = "alter table tb_Facture add FaitePar varchar(255), ModifPar varchar(255), Exercice varchar(10), Periode varchar(25); ";
