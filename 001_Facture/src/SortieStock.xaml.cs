@@ -353,10 +353,10 @@ namespace Facture_
                     int lastNum = mesSortie.AsEnumerable().Select((num) => { return num.Field<int>("NumControle"); }).DefaultIfEmpty().Max();
                     var rq1 = (from num in mesSortie.AsEnumerable()
                                where num.Field<int>("NumControle") == lastNum
-                               select new q<string>(num.Field<string>("NumeroSortie")));
-                    foreach (var q in rq1)
+                               select new NumeroDeSortie<string>(num.Field<string>("NumeroSortie")));
+                    foreach (var sortie in rq1)
                     {
-                        numX = q.NumSortie.ToString();
+                        numX = sortie.NumSortie.ToString();
                     }
                     tbNumeroSortie.Text = IncrementNum(numX);
                 }

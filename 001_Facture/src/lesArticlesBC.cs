@@ -44,7 +44,7 @@ namespace Facture_
                         deja = true;
                         int i = -1;
                         var réponse = from mA in oDS.Tables["tb_rticle"].AsEnumerable() //les numéroArticles
-                                      select new p<string, string, string, double, double>(
+                                      select new ArticleCommande<string, string, string, double, double>(
                                                                          mA.Field<string>("NumeroArticle"),
                                                                          mA.Field<string>("NomArticle"),
                                                                          mA.Field<string>("DescriptionArticle"),
@@ -52,7 +52,7 @@ namespace Facture_
                                                                          mA.Field<double?>("PrixAchatUnitaire") ?? 0
                                                                          );
                         _Data = new string[réponse.Count(), 4];
-                        foreach (p<string, string, string, double, double> ID in réponse)
+                        foreach (ArticleCommande<string, string, string, double, double> ID in réponse)
                         {
                             i++;
                             NumeroArticle = ID._NumeroArticle.ToString();
