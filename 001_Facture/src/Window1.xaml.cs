@@ -2477,13 +2477,13 @@ namespace Facture_
                     if (!String.IsNullOrEmpty(nomA))
                     {
                         // Find de la requete de recherche du prix
-                        string leQtPriix = _article.QuelPrix(nomA);
+                        string leQtPriix = _article.Quel_Data(nomA);
                         // Valeur par defaut des remises
                         if (_show)
                         {
                             _show = false;
                         }
-                        // QuelPrix returns six '|'-separated fields: article number, lot, alert
+                        // Quel_Data returns six '|'-separated fields: article number, lot, alert
                         // threshold, price, stock and the stock-management flag. Fewer fields
                         // throw and leave the line unfinished.
                         string[] mesPrixQt = leQtPriix.Split('|');

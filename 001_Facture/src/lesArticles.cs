@@ -84,7 +84,7 @@ namespace Facture_
                         }
                         _Data = new string[tb_prod.Count(), 4];
                         int i = -1; bool isGestLot = false;
-                        List<string> LastNumeroLot = new List<string>();
+                        List<string> dejaListes = new List<string>();
                         foreach (System.Data.DataRow myrow in tb_prod)
                         {
                             isGestLot = _isGesLo == true ? bool.Parse(myrow["GestionLot"].ToString()) : false;
@@ -101,30 +101,30 @@ namespace Facture_
                             PrixArticle = myrow["PrixVenteUnitaire"].ToString();
                             DateFab = DateFab != "" ? DateFab : "--";
                             DatePer = DatePer != "" ? DatePer : "--";
-                            string ebjq = NumeroArticle + "|" + NumLot + "|" + SeuilAt + "|" + PrixArticle + "|";
+                            string donneesArticle = NumeroArticle + "|" + NumLot + "|" + SeuilAt + "|" + PrixArticle + "|";
                             if (isGestLot == false)
                             {
-                                if (!LastNumeroLot.Contains(NumeroArticle))
+                                if (!dejaListes.Contains(NumeroArticle))
                                 {
                                     isGestStock = myrow["TypeArticle"].ToString().StartsWith("Infi") || myrow["TypeArticle"].ToString().StartsWith("Presta") || myrow["TypeArticle"].ToString().StartsWith("Serv") ? false : true;
-                                    ebjq += QuantiteDispo + "|"; ebjq += isGestStock.ToString();
+                                    donneesArticle += QuantiteDispo + "|"; donneesArticle += isGestStock.ToString();
                                     i++;
                                     Add(NomArticle + " : " + DescriptionArticle);
                                     _Data[i, 0] = NomArticle + " : " + DescriptionArticle;
-                                    _Data[i, 1] = ebjq;
+                                    _Data[i, 1] = donneesArticle;
                                     _Data[i, 2] = RefLot;
                                     _Data[i, 3] = DateFab + "|" + DatePer;
-                                    LastNumeroLot.Add(NumeroArticle);
+                                    dejaListes.Add(NumeroArticle);
                                 }
                             }
                             else
                             {
                                 isGestStock = true; QuantiteDispo = myrow["QtActuelle"].ToString();
-                                ebjq += QuantiteDispo + "|"; ebjq += isGestStock.ToString();
+                                donneesArticle += QuantiteDispo + "|"; donneesArticle += isGestStock.ToString();
                                 i++;
                                 Add(NomArticle + " : " + DescriptionArticle + "-" + RefLot);
                                 _Data[i, 0] = NomArticle + " : " + DescriptionArticle + "-" + RefLot;
-                                _Data[i, 1] = ebjq;
+                                _Data[i, 1] = donneesArticle;
                                 _Data[i, 2] = RefLot;
                                 _Data[i, 3] = DateFab + "|" + DatePer;
                             }
@@ -144,7 +144,7 @@ namespace Facture_
             }
         }
 
-        public string QuelPrix(string _lArticle)
+        public string Quel_Data(string _lArticle)
         {
             string s = "0";
             try

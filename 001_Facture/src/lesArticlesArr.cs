@@ -45,7 +45,7 @@ namespace Facture_
                     deja = true;
 
                     // Rows typed Prestation, Service or Infini are left out; a null type is kept.
-                    var leSupaArr = from rArt in ds.Tables["tb_rticle"].AsEnumerable()
+                    var articlesStockes = from rArt in ds.Tables["tb_rticle"].AsEnumerable()
                                     where rArt.Field<string>("TypeArticle") != "Prestation"
                                     && rArt.Field<string>("TypeArticle") != "Service"
                                     && rArt.Field<string>("TypeArticle") != "Infini"
@@ -55,16 +55,16 @@ namespace Facture_
                                         NomArticle = rArt.Field<string>("NomArticle"),
                                         DescriptionArticle = rArt.Field<string>("DescriptionArticle")
                                     };
-                    NumPArt = new string[leSupaArr.Count(), 2];
+                    NumPArt = new string[articlesStockes.Count(), 2];
                     int y = -1;
-                    foreach (var art in leSupaArr)
+                    foreach (var art in articlesStockes)
                     {
                         y++;
 
                         // A null name or description is read as empty.
                         NumeroArticle = art.NumeroArticle.ToString();
-                        NomArticle = art.NomArticle?.ToString();
-                        DescriptionArticle = art.DescriptionArticle?.ToString();
+                        NomArticle = art.NomArticle;
+                        DescriptionArticle = art.DescriptionArticle;
 
                         Add(NomArticle + " : " + DescriptionArticle);
 

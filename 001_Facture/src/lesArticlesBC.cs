@@ -30,16 +30,15 @@ namespace Facture_
             {
                     if (deja==false)
                         {
-                        string sqlcommand = "";
-                        sqlcommand = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz; Jet OLEDB:Database Password=YOUR_DB_PASSWORD;";
+                        string strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz; Jet OLEDB:Database Password=YOUR_DB_PASSWORD;";
                         OleDbDataAdapter SqlDa = new OleDbDataAdapter();
                         DataSet oDS = new DataSet();
                         // Row order here fixes each article's index in both the list and _Data.
-                        string ccc = "select * from tb_Article where StatutArticle like 'Actif%' order by NumControle;";
-                        sqlconn.ConnectionString = sqlcommand;
+                        string requete = "select * from tb_Article where StatutArticle like 'Actif%' order by NumControle;";
+                        sqlconn.ConnectionString = strConn;
                         sqlconn.Open();
                         oDS.Clear();
-                        SqlDa.SelectCommand = new OleDbCommand(ccc, sqlconn);
+                        SqlDa.SelectCommand = new OleDbCommand(requete, sqlconn);
                         SqlDa.Fill(oDS, "tb_rticle");
                         deja = true;
                         int i = -1;
@@ -52,15 +51,15 @@ namespace Facture_
                                                                          mA.Field<double?>("PrixAchatUnitaire") ?? 0
                                                                          );
                         _Data = new string[réponse.Count(), 4];
-                        foreach (ArticleCommande<string, string, string, double, double> ID in réponse)
+                        foreach (ArticleCommande<string, string, string, double, double> art in réponse)
                         {
                             i++;
-                            NumeroArticle = ID._NumeroArticle.ToString();
-                            NomArticle = ID._NomArticle?.ToString();
-                            DescriptionArticle = ID._DescriptionArticle?.ToString();
+                            NumeroArticle = art._NumeroArticle.ToString();
+                            NomArticle = art._NomArticle;
+                            DescriptionArticle = art._DescriptionArticle;
                             // double.ToString uses the current culture, so 12.5 may read "12,5".
-                            QuantiteAppro = ID._QuantiteAppro.ToString();
-                            PrixAchat = ID._PrixAchat.ToString();
+                            QuantiteAppro = art._QuantiteAppro.ToString();
+                            PrixAchat = art._PrixAchat.ToString();
                             this.Add(NomArticle + " : " + DescriptionArticle);
                             // Columns are 0 label, 1 number, 2 quantity, 3 price. The label is
                             // built exactly as the list entry so a displayed item can be looked
@@ -82,7 +81,7 @@ namespace Facture_
 
         public string QuelNum(string _lArticle)
         {
-            string răp = "";
+            string _valeur = "";
             try
             {
                 for (int i = 0; i < _Data.GetLength(0); i++)
@@ -92,7 +91,7 @@ namespace Facture_
                     // always resolves to the earliest row by NumControle.
                     if (nom != null && nom.ToUpper() == _lArticle.ToUpper())
                     {
-                        răp = _Data[i, 1];
+                        _valeur = _Data[i, 1];
                         break;
                     }
                     else
@@ -111,11 +110,11 @@ namespace Facture_
                 System.Windows.MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }
             // Empty when no label matches.
-            return răp;
+            return _valeur;
         }
         public string QuelQuantite(string _lArticle)
         {
-            string răp = "";
+            string _valeur = "";
             try
             {
                 for (int i = 0; i < _Data.GetLength(0); i++)
@@ -123,7 +122,7 @@ namespace Facture_
                     string nom = _Data[i, 0];
                     if (nom != null && nom.ToUpper() == _lArticle.ToUpper())
                     {
-                        răp = _Data[i, 2];
+                        _valeur = _Data[i, 2];
                         break;
                     }
                     else
@@ -137,11 +136,11 @@ namespace Facture_
             {
                 System.Windows.MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }
-            return răp;
+            return _valeur;
         }
         public string QuelPrix(string _lArticle)
         {
-            string răp = "";
+            string _valeur = "";
             try
             {
                 for (int i = 0; i < _Data.GetLength(0); i++)
@@ -149,7 +148,7 @@ namespace Facture_
                     string nom = _Data[i,0];
                     if (nom != null && nom.ToUpper() == _lArticle.ToUpper())
                     {
-                        răp = _Data[i,3];
+                        _valeur = _Data[i,3];
                         break;
                     }
                     else
@@ -163,7 +162,7 @@ namespace Facture_
             {
                 System.Windows.MessageBox.Show("Erreur survenue lors du chargement des données sur le produit, vérifiez que les données produits sont bien renseignés", "Facture+ : Données sur le produit", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }
-            return răp;
+            return _valeur;
         }
     }
 }

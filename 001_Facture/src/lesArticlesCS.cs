@@ -46,13 +46,13 @@ namespace Facture_
                     adapter.Fill(ds, "tb_rticle");
                     deja = true;
                     var les_Article =
-                        from table_A_Propos in ds.Tables["tb_rticle"].AsEnumerable()
+                        from rArt in ds.Tables["tb_rticle"].AsEnumerable()
                         select new
                         {
-                            NumeroArticle = table_A_Propos.Field<string>("NumeroArticle"),
-                            NomArticle = table_A_Propos.Field<string>("NomArticle"),
-                            DescriptionArticle = table_A_Propos.Field<string>("DescriptionArticle"),
-                            QuantiteDispo = table_A_Propos.Field<double?>("StockArticle") ?? 0
+                            NumeroArticle = rArt.Field<string>("NumeroArticle"),
+                            NomArticle = rArt.Field<string>("NomArticle"),
+                            DescriptionArticle = rArt.Field<string>("DescriptionArticle"),
+                            QuantiteDispo = rArt.Field<double?>("StockArticle") ?? 0
                         };
 
 
@@ -62,8 +62,8 @@ namespace Facture_
                     {
                         n++;
                         this.NumeroArticle = item.NumeroArticle.ToString();
-                        this.NomArticle = item.NomArticle?.ToString();
-                        this.DescriptionArticle = item.DescriptionArticle?.ToString();
+                        this.NomArticle = item.NomArticle;
+                        this.DescriptionArticle = item.DescriptionArticle;
                         // Stock is stored with the current culture, so 12.5 becomes "12,5" under
                         // French settings.
                         this.QuantiteDispo = item.QuantiteDispo.ToString();

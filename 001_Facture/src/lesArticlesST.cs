@@ -43,7 +43,7 @@ namespace Facture_
                                   + @"\bdfbz; Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD;";
                     OleDbDataAdapter mAdapter = new OleDbDataAdapter();
                     DataSet mDataset = new DataSet();
-                    String mqRslt = @"select ar.NumeroArticle, ar.NomArticle, ar.DescriptionArticle, ar.TypeArticle, ar.StockArticle, ar.StatutArticle, ar.GestionLot,ar.SeuilAlerteSotck, "
+                    String requete = @"select ar.NumeroArticle, ar.NomArticle, ar.DescriptionArticle, ar.TypeArticle, ar.StockArticle, ar.StatutArticle, ar.GestionLot,ar.SeuilAlerteSotck, "
                        + "lo.NumeroLot, lo.DateFabrication, lo.DatePeremption, lo.StatutLot, lo.QtActuelle, lo.DateArrivage, lo.NumeroReference "
                        + "from tb_Article as ar left join tb_LotArticle as lo on ar.NumeroArticle=lo.NumeroArticle "
                        + "where ar.StockArticle > 0 "
@@ -52,7 +52,7 @@ namespace Facture_
                     sConnex.ConnectionString = mConnex;
                     sConnex.Open();
                     mDataset.Clear();
-                    mAdapter.SelectCommand = new OleDbCommand(mqRslt, sConnex);
+                    mAdapter.SelectCommand = new OleDbCommand(requete, sConnex);
                     mAdapter.Fill(mDataset, "tb_rticle");
                     sConnex.Close();
                     deja = true;
@@ -67,12 +67,12 @@ namespace Facture_
                                       select ar;
                         _Data = new string[n.Count(), 8];
                         var i = -1;
-                        var g = false;
-                        var tampon = new List<string>();
+                        var isGestLot = false;
+                        var dejaListes = new List<string>();
                         foreach (DataRow r in n)
                         {
                             // The flag is read from its text form, "True" or "False".
-                            g = Convert.ToBoolean(r["GestionLot"].ToString());
+                            isGestLot = Convert.ToBoolean(r["GestionLot"].ToString());
                             NumeroArticle = r["NumeroArticle"].ToString();
                             NomArticle = r["NomArticle"].ToString();
                             DescriptionArticle = r["DescriptionArticle"].ToString();
@@ -84,11 +84,11 @@ namespace Facture_
                             RefLot = r["NumeroReference"].ToString();
 
 
-                            if (g == false)
+                            if (isGestLot == false)
                             {
                                 // Without batch management an item adds only one entry; a later row
                                 // with an item number already listed adds nothing.
-                                if (!tampon.Contains(NumeroArticle))
+                                if (!dejaListes.Contains(NumeroArticle))
                                 {
                                     // The counter starts at -1, so the first entry goes to row 0
                                     // and rows stay in step with the list.
@@ -105,7 +105,7 @@ namespace Facture_
 
                                 }
 
-                                tampon.Add(NumeroArticle);
+                                dejaListes.Add(NumeroArticle);
                             }
                             //gestion active
                             else
