@@ -22,7 +22,7 @@ namespace Facture_
         string StrConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz; Jet OLEDB:Database Password=YOUR_DB_PASSWORD;";
 
         String _cheminLogo = @"Resources\logoToReplace.png";
-        String _nom = "";
+        String _adresse = "";
 
         String _numBilletage = "";
         
@@ -101,7 +101,7 @@ namespace Facture_
         {
             try
             {
-                    lbAdresse.Content = _nom.ToUpper();
+                    lbAdresse.Content = _adresse.ToUpper();
 
                 // A stored number starting with "FC" restarts the sequence at seven zeros, so the
                 // first printed sheet is 0000001.
@@ -122,12 +122,12 @@ namespace Facture_
         {
             try
             {
-                String sqlFacture = "select * from tb_Param; ";
+                String sqlParam = "select * from tb_Param; ";
                 Conn.ConnectionString = StrConn;
                 Conn.Open();
                 dsBilletage.Clear();
                 dsBilletage.Relations.Clear();
-                MyAdapter.SelectCommand = new OleDbCommand(sqlFacture, Conn);
+                MyAdapter.SelectCommand = new OleDbCommand(sqlParam, Conn);
 
                 MyAdapter.Fill(dsBilletage, "tb_Param");
                 mesParam = dsBilletage.Tables["tb_Param"];
@@ -135,11 +135,11 @@ namespace Facture_
 
                 // Each row overwrites the three values, so the last row of tb_Param wins; an empty
                 // table keeps the defaults.
-                foreach (DataRow goOut in mesParam.AsEnumerable())
+                foreach (DataRow ligneParam in mesParam.AsEnumerable())
                 {
-                    _cheminLogo = goOut["LogoSociete"].ToString();
-                    _nom = goOut["AdresseSociete"].ToString();
-                    _numBilletage = goOut["FactureInitiale"].ToString();
+                    _cheminLogo = ligneParam["LogoSociete"].ToString();
+                    _adresse = ligneParam["AdresseSociete"].ToString();
+                    _numBilletage = ligneParam["FactureInitiale"].ToString();
                 }
             }
             catch (Exception)
@@ -316,7 +316,7 @@ namespace Facture_
                     // string or a value beyond int range makes int.Parse throw. The message is
                     // then shown and "" is returned.
                     int _nbrAlpha = 0;
-                    int _nbrNum = lenum.Length;
+                    int _longueur = lenum.Length;
                     foreach (char car in lenum)
                     {
                         if (!Char.IsDigit(car))
@@ -330,7 +330,7 @@ namespace Facture_
                     {
                         _zeros += "0";
                     }
-                    _ret = lenum.Substring(0, _nbrAlpha) + (int.Parse(lenum.Substring(_nbrAlpha, _nbrNum - _nbrAlpha)) + 1).ToString(_zeros);                    
+                    _ret = lenum.Substring(0, _nbrAlpha) + (int.Parse(lenum.Substring(_nbrAlpha, _longueur - _nbrAlpha)) + 1).ToString(_zeros);                    
                 }
             }
             catch (Exception)
@@ -363,7 +363,7 @@ namespace Facture_
                 {
 
                     int _nbrAlpha = 0;
-                    int _nbrNum = lenum.Length;
+                    int _longueur = lenum.Length;
                     foreach (char car in lenum)
                     {
                         if (!Char.IsDigit(car))
@@ -377,7 +377,7 @@ namespace Facture_
                     {
                         _zeros += "0";
                     }
-                    _ret = lenum.Substring(0, _nbrAlpha) + (int.Parse(lenum.Substring(_nbrAlpha, _nbrNum - _nbrAlpha)) - 1).ToString(_zeros);
+                    _ret = lenum.Substring(0, _nbrAlpha) + (int.Parse(lenum.Substring(_nbrAlpha, _longueur - _nbrAlpha)) - 1).ToString(_zeros);
                 }
             }
             catch (Exception)
@@ -408,7 +408,7 @@ namespace Facture_
                     PrintDialog pd = new PrintDialog();
                     // GetValueOrDefault turns a null dialog result into false, so only a true
                     // result prints.
-                    if ((bool)pd.ShowDialog().GetValueOrDefault())
+                    if (pd.ShowDialog().GetValueOrDefault())
                     {
 
                         // PrintVisual prints the whole window, so the button is hidden while the
