@@ -160,16 +160,16 @@ namespace Facture_
             }
         }
 
-        public void HistoriqueArrivage(string num_Acquereur)
+        public void HistoriqueSortie(string num_Acquereur)
         {
             try
             {
                 // Sorties match on the exact, case-sensitive buyer number and are listed newest
                 // first; sorties without a DateSortie come last.
-                var query = from fecIP in mesSortie.AsEnumerable()
-                            where fecIP.Field<string>("NumeroAcquereur") == num_Acquereur
-                            orderby fecIP.Field<DateTime?>("DateSortie") descending
-                            select fecIP;
+                var query = from sortie in mesSortie.AsEnumerable()
+                            where sortie.Field<string>("NumeroAcquereur") == num_Acquereur
+                            orderby sortie.Field<DateTime?>("DateSortie") descending
+                            select sortie;
 
                 // The assignment comes last, so on any failure the empty catch leaves the previous
                 // history shown.
@@ -304,8 +304,8 @@ namespace Facture_
         }
 
         /// <summary>
-        /// Adds one to the trailing number and keeps the prefix. For example, "A0099" has one
-        /// non-digit, so the result is "A" + (99 + 1) = "A100". Leading zeros are not kept. An
+        /// Adds one to the trailing number and keeps the prefix and the digits' width. For example,
+        /// "A0099" has one non-digit, so the result is "A" + (99 + 1) = "A0100". An
         /// empty, all-letter or mixed value such as "A1B2" fails to parse, shows the message and
         /// returns "".
         /// </summary>
@@ -358,13 +358,13 @@ namespace Facture_
                 // leaving it. Moving past the last row leaves no current item, which empties the
                 // bound boxes for the new entry. City and country are then restored.
                 myNav.MoveCurrentToLast();
-                var newSortie = IncrementNum(tbNumeroAcquereur.Text);
+                var nouveauNum = IncrementNum(tbNumeroAcquereur.Text);
                 var ville = tbVille.Text;
                 var pays = tbPays.Text;
                 myNav.MoveCurrentToNext();
                 // "A" sends the next save through the insert path.
                 codeModif = "A";
-                tbNumeroAcquereur.Text = newSortie;
+                tbNumeroAcquereur.Text = nouveauNum;
                 dpDateCreation.SelectedDate = DateTime.Today;
                 tbVille.Text = ville;
                 tbPays.Text = pays;
@@ -738,7 +738,7 @@ namespace Facture_
                     LieParam();
                     contParam = false;
                 }
-                HistoriqueArrivage(tbNumeroAcquereur.Text);
+                HistoriqueSortie(tbNumeroAcquereur.Text);
             }
             catch (Exception)
             {
