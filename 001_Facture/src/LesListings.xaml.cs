@@ -37,7 +37,7 @@ namespace Facture_
         /// depends on the folder the program runs from.
         /// </summary>
         string StrConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz" + "; Jet OLEDB:Database Password=DB_PASSWORD_PLACEHOLDER;";
-        public string skycode = "l";
+        public string codeListe = "l";
         int colx;
         int j;
         /// <summary>
@@ -50,12 +50,12 @@ namespace Facture_
         /// <summary>
         /// The code passed in selects which listing, title and buttons the window gets.
         /// </summary>
-        public LesListings(string _skycode)
+        public LesListings(string _codeListe)
         {
             InitializeComponent();
 
             lbDateJour.Content = DateTime.Today;
-            ChargerLesListings(_skycode);
+            ChargerLesListings(_codeListe);
             // Must run after ChargerLesListings, which reads the company name and logo path from
             // tb_Param into the fields used here.
             LieParam();
@@ -107,8 +107,8 @@ namespace Facture_
         /// <summary>
         /// charger code
         /// </summary>
-        /// <param name="_codexx"></param>
-        public void ChargerLesListings(string _codexx)
+        /// <param name="_codeListe"></param>
+        public void ChargerLesListings(string _codeListe)
         {
             // Opens the connection, loads the lot check, the chosen listing and tb_Param into one
             // data set, then closes it before building the display. A failure at any step shows
@@ -137,7 +137,7 @@ namespace Facture_
                 // "m" or "ms"→9 movements, and anything else, including "z" and "mz", falls to 10.
                 // Cases 1 to 4 are the only ones with a detail window on double-click, case 6 the
                 // only one with the grouped inventory print.
-                _codeDet = _codexx == "s" ? 1 : _codexx == "a" ? 2 : _codexx == "b" ? 3 : _codexx == "o" ? 4 : _codexx == "c" ? 5 : _codexx == "p" ? 6 : _codexx == "q" ? 7 : _codexx == "f" ? 8 : _codexx == "m" || _codexx == "ms" ? 9 : 10;
+                _codeDet = _codeListe == "s" ? 1 : _codeListe == "a" ? 2 : _codeListe == "b" ? 3 : _codeListe == "o" ? 4 : _codeListe == "c" ? 5 : _codeListe == "p" ? 6 : _codeListe == "q" ? 7 : _codeListe == "f" ? 8 : _codeListe == "m" || _codeListe == "ms" ? 9 : 10;
 
                 switch (_codeDet)
                 {
@@ -219,7 +219,7 @@ namespace Facture_
 
                         // "m" loads the billing movements; "ms" loads the movements on stock
                         // exits.
-                        if (_codexx == "m")
+                        if (_codeListe == "m")
                         {
                             lbTitre.Content += " mouvements de stock sur facturation";
                             _requetSql = "select * from R_Mouvement;";
@@ -242,7 +242,7 @@ namespace Facture_
 
                         // Only "z" loads the second family's billing movements. Every other code
                         // reaching case 10, including "mz", loads its stock-exit movements.
-                        if (_codexx == "z")
+                        if (_codeListe == "z")
                         {
                             lbTitre.Content += " mouvements de stock sur facturation";
                             _requetSql = "select * from R_Mouvement2;";

@@ -33,7 +33,7 @@ namespace Facture_
         /// The database file is looked up in the application folder.
         /// </summary>
         string StrConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz; Jet OLEDB:Database Password=YOUR_DATABASE_PASSWORD;";
-        public string skycode = "l";
+        public string codeListe = "l";
         lesUsers _Lutilisateur = new lesUsers();
         string _cheminLogo = "Resources\\logoToReplace.png";
         string _nom = "";
@@ -44,11 +44,11 @@ namespace Facture_
         /// <summary>
         /// Loading must come before LieParam, which uses the name and logo path read from tb_Param.
         /// </summary>
-        public Creance(string _skycode)
+        public Creance(string _codeListe)
         {
             InitializeComponent();
             lbDateJour.Content = DateTime.Today;
-            ChargerCreance(_skycode, false);
+            ChargerCreance(_codeListe, false);
             LieParam();
         }//fin public
 
@@ -153,7 +153,7 @@ namespace Facture_
         /// <summary>
         /// Recherche les factures selon les critèeres définis
         /// </summary>
-        public void ChargerCreance(string _codexx, bool _filtr)
+        public void ChargerCreance(string _codeListe, bool _filtr)
         {
             try
             {
@@ -161,12 +161,12 @@ namespace Facture_
                 // A new detail window on every load. Double-click reuses it until it fails.
                 _detFacture = new Window1();//Initialisation window facture ouverte sur double cllique
 
-                // skycode holds the mode, so refiltering reloads the same list. "l" is the only
+                // codeListe holds the mode, so refiltering reloads the same list. "l" is the only
                 // mode that shows the filter bar.
-                if (_codexx == "l")
+                if (_codeListe == "l")
                 {
                     wpFiltre.Visibility = Visibility.Visible;
-                    skycode = "l";
+                    codeListe = "l";
                     _requ = @" select * from tb_Facture where NumeroClient <> '--' order by NumeroFacture desc; ";
                     //------------Liste filtre
                     if (!_filtr)//pas filtre
@@ -241,18 +241,18 @@ namespace Facture_
                 }//fin if
                 //--------------------------------------------------
 
-                if (_codexx == "c")
+                if (_codeListe == "c")
                 {
-                    skycode = "c";
+                    codeListe = "c";
                     // Date() is the Access current date, so this mode lists today's invoices only.
                     _requ = @" select * from tb_Facture where NumeroClient <> '--' and DateFacturation = Date() order by NumeroFacture desc; ";
                     lbTitreCre.Content = "Liste de contrôle des ventes";
                     Title = "Facture+ | Liste de contrôle";
                 }//fin if
 
-                if (_codexx == "p")
+                if (_codeListe == "p")
                 {
-                    skycode = "p";
+                    codeListe = "p";
                     _requ = @" select NumeroArticle as N°,NomArticle as Nom,DescriptionArticle as Description, NomFournisseur as Fournisseur,NumeroLot as Lot, format(DateFabrication, 'dd/MM/yyyy') as [Date fabrication],format(DatePeremption, 'dd/MM/yyyy') as [Date péremption], format(DateArrivage, 'dd/MM/yyyy') as [Date arrivage], PrixAchatUnitaire as [Prix d'achat],PrixRevientUnitaire as [Prix de révient],PrixVenteUnitaire as [Prix de vente], StockArticle as [Stock total], StockDepotP as [Dépôt principal], StockDepotSecondaire1 as [Dépôt 1], StockDepotSecondaire2 as [Dépôt 2], StockDepotSecondaire3 as [Dépôt 3] from tb_Article where NumeroArticle <> '--' order by NumControle ";
                     lbTitreCre.Content = "Liste des produits ";
                     Title = "Facture+ | Listing produits";
@@ -267,9 +267,9 @@ namespace Facture_
                  //-----------------------------
 
                  //--------------Client
-                  if (_codexx == "cl")
+                  if (_codeListe == "cl")
                 {
-                    skycode = "cl";
+                    codeListe = "cl";
                     _requ = @" select NumeroClient as N°,NomClient as Nom,PrenomClient as Prénom, RaisonSocialeClient as Type,StatutClient as Statut,SexeClient as Sexe,VilleClient as Ville, PaysClient as Pays, BPClient as BP, AdresseLocalClient as Adresse, Tel1Client as Téléphone, Tel2Client as [Téléphone bis], FaxClient as Fax, PortableClient as GSM, EmailClient as Email, Commercial,DateCreationClient as Création from tb_Client where NumeroClient <> '--' order by NumControle ";
                     lbTitreCre.Content = "Liste des clients ";
                     Title = "Facture+ | Listing clients";
@@ -313,15 +313,15 @@ namespace Facture_
                 foreach (DataRow _CAFact in mesCre.AsEnumerable())
                 {
                     // The numbers' text comes from the current culture, so it is parsed with it.
-                    double _magazon = double.Parse(_CAFact["MontantFacture"].ToString());
-                    double _frm = double.Parse(_CAFact["TVA"].ToString());
+                    double _montant = double.Parse(_CAFact["MontantFacture"].ToString());
+                    double _tva = double.Parse(_CAFact["TVA"].ToString());
                     // Turnover per invoice is amount plus VAT minus discount, both as percentages
                     // of the amount before VAT. Example: 1000, 18 and 5 add 1180 - 50 = 1130 to
                     // the total.
-                    _frm *= _magazon / 100;
-                    double _TM = double.Parse(_CAFact["RemiseGenerale"].ToString());
-                    _TM *= _magazon / 100;
-                    _leCA += (_magazon + _frm - _TM);
+                    _tva *= _montant / 100;
+                    double _remise = double.Parse(_CAFact["RemiseGenerale"].ToString());
+                    _remise *= _montant / 100;
+                    _leCA += (_montant + _tva - _remise);
                 }
                 // The format string comes from the total's own magnitude, so it has as many digits
                 // as the total and groups them in threes with spaces.
@@ -430,9 +430,9 @@ namespace Facture_
         {
             if (cbVariableFiltre.Text != "Tous")
             {
-                ChargerCreance(skycode, true);
+                ChargerCreance(codeListe, true);
             }//fin if
-            else { ChargerCreance(skycode, false); }
+            else { ChargerCreance(codeListe, false); }
         }//fin btFiltrer
 
         private void DgCell_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -586,10 +586,10 @@ namespace Facture_
                 _paragraph.FontSize = 25;
                 // The subtitle reads "Du jour" in control mode, "Total" without a filter,
                 // otherwise the filter field and value.
-                string maDate = (skycode=="c")?"Du jour":((cbVariableFiltre.Text == "Tous" || string.IsNullOrEmpty( cbVariableFiltre.Text)) ? "Total" : "Filtré sur " + cbVariableFiltre.Text + " = " + tbValeurFiltre.Text);
-                Paragraph invStaffName = new Paragraph(new Run(maDate));
+                string sousTitre = (codeListe=="c")?"Du jour":((cbVariableFiltre.Text == "Tous" || string.IsNullOrEmpty( cbVariableFiltre.Text)) ? "Total" : "Filtré sur " + cbVariableFiltre.Text + " = " + tbValeurFiltre.Text);
+                Paragraph paragrapheSousTitre = new Paragraph(new Run(sousTitre));
                 cellInvoiceTitle.Blocks.Add(_paragraph);
-                cellInvoiceTitle.Blocks.Add(invStaffName);
+                cellInvoiceTitle.Blocks.Add(paragrapheSousTitre);
 
                 TableCell cellInvoiceNumber = new TableCell();
                 cellInvoiceNumber.TextAlignment = TextAlignment.Right;
