@@ -21,7 +21,7 @@ namespace Facture_
 		DataTable mesParam = new DataTable(), mesEmp = new DataTable(), mesConfig = new DataTable(), tbL_change = new DataTable();
 		string StrConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data source=" + System.AppDomain.CurrentDomain.BaseDirectory + "\\bdfbz; Jet OLEDB:Database Password=YOUR_DB_PASSWORD;";
 		ICollectionView myNav, myNavE;
-		string _dossierFichier = System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\dossierFichier";
+		string _dossierFichier = System.AppDomain.CurrentDomain.BaseDirectory + "\\dossierFichier";
 		lesUsers _Lutilisateur = new lesUsers();
 		string codeModif = "", smgerreur = "", smgerreur0 = "";
 		bool updateLogo;
@@ -436,9 +436,7 @@ namespace Facture_
 					if (result == MessageBoxResult.Yes)
 					{
 						new OleDbCommandBuilder(MyAdapter);
-						DataTable tbL_change2 = new DataTable();
-
-						tbL_change2 = mesParam.GetChanges(DataRowState.Modified);
+						DataTable tbL_change2 = mesParam.GetChanges(DataRowState.Modified);
 						if (tbL_change2 != null && !tbL_change2.HasErrors)
 						{
 							MyAdapter.Update(tbL_change2);
@@ -495,40 +493,40 @@ namespace Facture_
 			try
 			{
 				myNav.MoveCurrentToLast();
-				string _newNum, a, b, d, f, g, h, i, j, k, l, m;
-				bool e2;
+				string _newNum, duree, devise, decimales, tva, compteFournisseur, compteAchat, compteClient, compteVente, retour, erreur, proforma;
+				bool activeTva;
 				_newNum = IncrementNum(tbExercice.Text);
-				a = tbDuree.Text;
-				b = cbDevise.Text;
-				d = tbDecimal.Text;
-				f = tbTVA.Text;
-				e2 = Convert.ToBoolean(ckbTVA.IsChecked);
-				g = tbCompteFournisseur.Text;
-				h = tbCompteAchat.Text;
-				i = tbCompteClient.Text;
-				j = tbCompteVente.Text;
+				duree = tbDuree.Text;
+				devise = cbDevise.Text;
+				decimales = tbDecimal.Text;
+				tva = tbTVA.Text;
+				activeTva = Convert.ToBoolean(ckbTVA.IsChecked);
+				compteFournisseur = tbCompteFournisseur.Text;
+				compteAchat = tbCompteAchat.Text;
+				compteClient = tbCompteClient.Text;
+				compteVente = tbCompteVente.Text;
 
-				k = tbRetour.Text;
-				l = tbErreur.Text;
-				m = tbProforma.Text;
+				retour = tbRetour.Text;
+				erreur = tbErreur.Text;
+				proforma = tbProforma.Text;
 
 				myNav.MoveCurrentToNext();
 				codeModif = "A";
 
 				tbExercice.Text = _newNum;
-				tbDuree.Text = a;
-				cbDevise.Text = b;
-				tbDecimal.Text = d;
-				tbTVA.Text = f;
-				ckbTVA.IsChecked = e2;
-				tbCompteFournisseur.Text = g;
-				tbCompteAchat.Text = h;
-				tbCompteClient.Text = i;
-				tbCompteVente.Text = j;
+				tbDuree.Text = duree;
+				cbDevise.Text = devise;
+				tbDecimal.Text = decimales;
+				tbTVA.Text = tva;
+				ckbTVA.IsChecked = activeTva;
+				tbCompteFournisseur.Text = compteFournisseur;
+				tbCompteAchat.Text = compteAchat;
+				tbCompteClient.Text = compteClient;
+				tbCompteVente.Text = compteVente;
 
-				tbRetour.Text = k;
-				tbErreur.Text = l;
-				tbProforma.Text = m;
+				tbRetour.Text = retour;
+				tbErreur.Text = erreur;
+				tbProforma.Text = proforma;
 
 				dPDebutExercice.Text = "01/01/" + _newNum;
 				dpFinExercice.Text = "31/12/" + _newNum;
