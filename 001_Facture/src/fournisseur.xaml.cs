@@ -158,7 +158,7 @@ namespace Facture_
             {
                 // Int32.Parse follows the current culture and accepts surrounding spaces and a
                 // sign. Overflow and empty input both end in false.
-                int leBellNunmerik = Int32.Parse(leString);
+                Int32.Parse(leString);
                 return true;
             }
             catch (Exception)
