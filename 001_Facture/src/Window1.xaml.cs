@@ -108,7 +108,7 @@ namespace Facture_
         long lemontant1;
         double lemontant0;
         int indexLigne, row;
-        bool manip, gotFocus, remise, _alR, _alA, _MBiy, _IndCr, _MLet, _ativTAV;
+        bool manip, gotFocus, remise, _alR, _alA, _MBillet, _IndCr, _MLet, _activTVA;
         string _lecourier,_letefon,_leimail;
         bool gridFoc = false; int _indexAjout;
         bool _isAnnuelle;
@@ -193,23 +193,23 @@ namespace Facture_
                 // Parametres
                 _alA = bool.Parse(tbalerAP.Text);
                 impBrd = bool.Parse(tbalerRP.Text);
-                _MBiy = bool.Parse(tbMbilletP.Text);
+                _MBillet = bool.Parse(tbMbilletP.Text);
                 _facAuto = bool.Parse(tbFactAuto.Text);
                 _IndCr = bool.Parse(tbindCreditP.Text);
                 _MLet = bool.Parse(tbMLetteP.Text);
                 _seuilAlerte = float.Parse(tbseuilP.Text);
-                _ativTAV = bool.Parse(tbactivTVA.Text);
+                _activTVA = bool.Parse(tbactivTVA.Text);
                 _decimal = int.Parse(tbdeciP.Text);
                 _isImprAuto = bool.Parse(tbMJAuto.Text);
                 // Only the "franc cfa-bceao" currency keeps the note pictures; every other
-                // currency turns _MBiy off. "franc cfa-beac" still prints as francs CFA.
+                // currency turns _MBillet off. "franc cfa-beac" still prints as francs CFA.
                 if (tbDevizP.Text == "franc cfa-bceao")
                 {
                     devise = " francs CFA";
                 }
                 else
                 {
-                    _MBiy = false;
+                    _MBillet = false;
                     devise = (tbDevizP.Text == "franc cfa-beac") ? " francs CFA" : " " + tbDevizP.Text;
                 }
                 _Proforma = tbProfoP.Text;
@@ -221,10 +221,10 @@ namespace Facture_
                     lbRecharge.Content = "Crédit recharge : " + _larechage;
 
                 // Gestion TVA
-                tva = (_ativTAV) ? float.Parse(tbTVAP.Text.Replace(".", ",")) : 0;
+                tva = (_activTVA) ? float.Parse(tbTVAP.Text.Replace(".", ",")) : 0;
                 lbTVA.Content = "TVA (" + tva + "%) :";
 
-                btListeControle.IsEnabled = _Lutilisateur._AcesListC == true ? true : false;
+                btListeControle.IsEnabled = _Lutilisateur._AcesListC;
 
 
                 // A licence name of the form "Licence…|holder" prints only the text after the
@@ -410,7 +410,7 @@ namespace Facture_
 
                     float montantTTC = (_montantHT + tvaHT - remizeG);
                     _virgule = format(montantTTC.ToString(), _decimal);
-                    if (_MBiy)
+                    if (_MBillet)
                     {
                     Montant_Billet(montantTTC.ToString(), true);
                     }
@@ -545,8 +545,7 @@ namespace Facture_
                                 }
                                 else
                                 {
-                                    string msille = "000";
-                                    letypeCours = MontantLettre(_chiffre) + " mille " + MontantLettre((leChiffre - (int.Parse(_chiffre + msille))).ToString());
+                                    letypeCours = MontantLettre(_chiffre) + " mille " + MontantLettre((leChiffre - (int.Parse(_chiffre + "000"))).ToString());
                                 }
                             }
                             else
@@ -565,8 +564,7 @@ namespace Facture_
                                     }
                                     else
                                     {
-                                        string mmillion = "000000";
-                                        letypeCours = MontantLettre(_chiffre) + " millions " + MontantLettre((leChiffre - (int.Parse(_chiffre + mmillion))).ToString());
+                                        letypeCours = MontantLettre(_chiffre) + " millions " + MontantLettre((leChiffre - (int.Parse(_chiffre + "000000"))).ToString());
                                     }
                                 }
                                 else
@@ -584,8 +582,7 @@ namespace Facture_
                                         }
                                         else
                                         {
-                                            string mmillion = "000000000";
-                                            letypeCours = MontantLettre(_chiffre) + " milliards " + MontantLettre((leChiffre - (long.Parse(_chiffre + mmillion))).ToString());
+                                            letypeCours = MontantLettre(_chiffre) + " milliards " + MontantLettre((leChiffre - (long.Parse(_chiffre + "000000000"))).ToString());
                                         }
                                     }
                                     else
@@ -705,7 +702,7 @@ namespace Facture_
                     }
                     else
                     {
-                        tailleMontant = lemontant.ToString().Length;
+                        tailleMontant = lemontant.Length;
                     }
                     // Maps the digit count to the switch case: 1 digit is case 0, 2 digits case 1,
                     // and so on up to 7 or 8 digits in case 6. The range check above stops at 8
@@ -2574,7 +2571,7 @@ namespace Facture_
                         tbTotalHT.Text = somme == 0 ? tbTotalHT.Text : somme.ToString();
                         float _montantHT = float.Parse(tbTotalHT.Text);
                         _totalHT = tbTotalHT.Text;
-                        _virgule = format(_totalHT.ToString(), _decimal);
+                        _virgule = format(_totalHT, _decimal);
                         tbTotalHT.Text = _montantHT.ToString(_virgule);
 
                         float tva_ = (_montantHT * tva) / 100;
@@ -2584,11 +2581,11 @@ namespace Facture_
                         //Programme pour la remise generale
                         float _TotalTTC = (_montantHT * (100 + tva - float.Parse(rmizG))) / 100;
                         _totalTTC = _TotalTTC.ToString();
-                        _virgule = format(_totalTTC.ToString(), _decimal);
+                        _virgule = format(_totalTTC, _decimal);
                         tbTotalTTC.Text = _TotalTTC.ToString(_virgule);
-                        if (_MBiy) 
+                        if (_MBillet) 
                         {
-                        Montant_Billet(_totalTTC.ToString(), true);
+                        Montant_Billet(_totalTTC, true);
                         }
                         lbMontantLettre.Content = _MLet ? Arreterfacture(_totalTTC) : " Montant en lettre désactivé dans les paramètres";
                     }
@@ -2612,7 +2609,7 @@ namespace Facture_
                 string _numTempon = tbNumFacture.Text;
                 // The stored invoice to update or delete is _numReference when set, otherwise the
                 // number in the box.
-                _numReference = _numReference != ("") ? _numReference : _numTempon;
+                _numReference = _numReference != "" ? _numReference : _numTempon;
 
                 if (laManip != 'D')
                 {
@@ -3369,8 +3366,7 @@ namespace Facture_
                 char[] mlOpSp = { '%' };
                 string[] maSp = _rZ.Split(mlOpSp);
                 rmizG = maSp[0];
-                bool IsSym = IsNumeric(rmizG.Replace(",", ""));
-                if (IsSym)
+                if (IsNumeric(rmizG.Replace(",", "")))
                 {
                     // A value above 100 is a rebate amount turned into a percentage of HT: 500 on
                     // 10 000 gives "05.00".
@@ -3604,8 +3600,8 @@ namespace Facture_
                             // Quel_Peremp returns the manufacture and expiry dates separated by
                             // '|'. "--" means no date; otherwise the first 10 characters are kept.
                             string[] cDate = _article.Quel_Peremp(dr["NomArticle"].ToString()).Split('|');
-                            string cr = cDate[0] != "--" ? cDate[0].ToString().Substring(0, 10) : "";
-                            string per = cDate[1] != "--" ? cDate[1].ToString().Substring(0, 10) : "";
+                            string cr = cDate[0] != "--" ? cDate[0].Substring(0, 10) : "";
+                            string per = cDate[1] != "--" ? cDate[1].Substring(0, 10) : "";
                             lesCreaA[j] = cr;
                             lesPeremA[j] = per;
                         }
@@ -3613,7 +3609,7 @@ namespace Facture_
                     }
 
                     //Recuperation du client pour entête
-                    string cNom = "";
+                    string cAdresse = "";
                     string cTel = "";
                     char[] c_mo = { ' ' };
                     string[] c_msp = cbClient.Text.Split(c_mo);
@@ -3625,7 +3621,7 @@ namespace Facture_
                                  select _dCli;
                     foreach (DataRow dr in entClt)
                     {
-                        cNom = dr["AdresseFacturationClient"].ToString() + " " + dr["VilleClient"].ToString();
+                        cAdresse = dr["AdresseFacturationClient"].ToString() + " " + dr["VilleClient"].ToString();
                         cTel = dr["Tel1Client"].ToString();
                         cTel = cTel != "" ? cTel : dr["Tel2Client"].ToString();
                         var tel2 = dr["PortableClient"].ToString();
@@ -3650,7 +3646,7 @@ namespace Facture_
                     {
                         limiteCopy += lgn;
 
-                        #region------TheRulz
+                        #region------La page
                         Table docTab = new Table();
                         docTab.BorderThickness = new Thickness(1);
                         docTab.Margin = new Thickness(52, 0, 58, 0);
@@ -3729,11 +3725,11 @@ namespace Facture_
                         groupInterneLogo.Rows[1].Cells.Add(cellSieteInfo);
 
                         //Pour controle de la largeur des cell
-                        string fesComm = lbAdresse.Content.ToString();
+                        string adresseSociete = lbAdresse.Content.ToString();
                         // On the first pass a company address above 47 characters, or a client
                         // address above 51, costs one row to leave room for the wrapped text.
-                        nbrLignedoc = (numero1 && fesComm.Length > 47) ? nbrLignedoc - 1 : nbrLignedoc;
-                        Paragraph parSociete = new Paragraph(new Run(fesComm));
+                        nbrLignedoc = (numero1 && adresseSociete.Length > 47) ? nbrLignedoc - 1 : nbrLignedoc;
+                        Paragraph parSociete = new Paragraph(new Run(adresseSociete));
                         Paragraph parSociete1 = new Paragraph(new Run(_lecourier));
                         _letefon = _letefon.Length > 45 ? _letefon.Substring(0, 45) : _letefon;
                         Paragraph parSociete2 = new Paragraph(new Run(_letefon));
@@ -3798,11 +3794,11 @@ namespace Facture_
                         parContenu.Foreground = Brushes.Black;
 
                         // The slip prints the delivery address when one is set.
-                        cNom = ((!numero1) && ajoutRef.adresseLiv != "") ? ajoutRef.adresseLiv : cNom;
+                        cAdresse = ((!numero1) && ajoutRef.adresseLiv != "") ? ajoutRef.adresseLiv : cAdresse;
 
-                        nbrLignedoc = (numero1 && cNom.Length > 51) ? nbrLignedoc - 1 : nbrLignedoc;
+                        nbrLignedoc = (numero1 && cAdresse.Length > 51) ? nbrLignedoc - 1 : nbrLignedoc;
 
-                        Paragraph parContenu1 = new Paragraph(new Run(cNom));
+                        Paragraph parContenu1 = new Paragraph(new Run(cAdresse));
                         Paragraph parContenu2 = new Paragraph(new Run(cTel));
                         // A set delivery date must be at least 10 characters long; without one the
                         // invoice date is printed.
