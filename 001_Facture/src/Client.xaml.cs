@@ -503,7 +503,7 @@ namespace Facture_
                 else
                 {
                     int cmp = 0;
-                    int numberNot = lenum.Length;
+                    int taillenum = lenum.Length;
 
                     foreach (var item in lenum)
                     {
@@ -516,7 +516,7 @@ namespace Facture_
                     // This assumes all non-digits come before the digits, as in "CL0041": cmp = 2,
                     // prefix "CL", 41 + 1 gives "CL0042", keeping the width. With "A1B2",
                     // "B2" fails to parse, the message shows and "" is returned.
-                    result=lenum.Substring(0, cmp) + (int.Parse(lenum.Substring(cmp, numberNot - cmp))+1).ToString(new string('0', numberNot - cmp));
+                    result=lenum.Substring(0, cmp) + (int.Parse(lenum.Substring(cmp, taillenum - cmp))+1).ToString(new string('0', taillenum - cmp));
                 }
                  
             }
