@@ -521,7 +521,7 @@ namespace Facture_
                             string _numLot = mesLotsArr["NumeroLot"].ToString().Replace("'", "''");
                             // A blank lot number is stored as 'lot-unique'.
                             _numLot = _numLot != "" ? "'" + _numLot + "'" : "'lot-unique'";
-                            string _numReference = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
+                            string _numRefLot = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
                             string _fournisseurLot = "'" + cbFournisseur.Text.Replace("'", "''") + "'";
                             string _dateArrivage = "'" + dpDateArrivage.Text.Replace("'", "''") + "'";
                             string _dateFabrication = "'" + mesLotsArr["DateFabrication"].ToString().Replace("'", "''") + "'";
@@ -540,7 +540,7 @@ namespace Facture_
 
                             string requetSql = "insert into tb_LotArticle (NumeroLot, NumeroReference, FournisseurLot, NumeroArticle, DateArrivage, DateFabrication, DatePeremption, QtReelle, QtTheorique, QtActuelle, StatutLot, StockDepot1, NomArticle ) values ("
                                                 + _numLot + ","
-                                                + _numReference + ","
+                                                + _numRefLot + ","
                                                 + _fournisseurLot + ","
                                                 + _numArticle + ","
                                                 + _dateArrivage + ","
@@ -624,7 +624,7 @@ namespace Facture_
 
                             string _numLot = mesLotsArr["NumeroLot"].ToString().Replace("'", "''");
                             _numLot = _numLot != "" ? "'" + _numLot + "'" : "'lot-unique'";
-                            string _numReference = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
+                            string _numRefLot = "'" + tbNumeroReference.Text.Replace("'", "''") + "'";
                             string _fournisseurLot = "'" + cbFournisseur.Text.Replace("'", "''") + "'";
                             string _dateArrivage = "'" + dpDateArrivage.Text.Replace("'", "''") + "'";
                             string _dateFabrication = "'" + mesLotsArr["DateFabrication"].ToString().Replace("'", "''") + "'";
@@ -655,7 +655,7 @@ namespace Facture_
                                 // place.
                                 string requetSql = "update tb_LotArticle  set"
                                                 + " NumeroLot =" + _numLot
-                                                + ", NumeroReference =" + _numReference
+                                                + ", NumeroReference =" + _numRefLot
                                                 + ", FournisseurLot =" + _fournisseurLot
                                                 + ", NumeroArticle =" + _numArticle
                                                 + ", NomArticle =" + _designation
@@ -678,7 +678,7 @@ namespace Facture_
                             {
                                 string requetSql = "insert into tb_LotArticle (NumeroLot, NumeroReference, FournisseurLot, NumeroArticle, DateArrivage, DateFabrication, DatePeremption, QtReelle, QtTheorique, QtActuelle, StockDepot1, NomArticle ) values ("
                                                     + _numLot + ","
-                                                    + _numReference + ","
+                                                    + _numRefLot + ","
                                                     + _fournisseurLot + ","
                                                     + _numArticle + ","
                                                     + _dateArrivage + ","
@@ -731,9 +731,9 @@ namespace Facture_
                                 // quantity received.
                                 string _qtActuelle = NombreSql(mesLotsArchive["QtActuelle"].ToString().Replace(",", "."));
                                 string _numLot = "'" + mesLotsArchive["NumeroLot"].ToString().Replace("'", "''") + "'";
-                                string _numReference = "'" + mesLotsArchive["NumeroReference"].ToString().Replace("'", "''") + "'";
+                                string _numRefLot = "'" + mesLotsArchive["NumeroReference"].ToString().Replace("'", "''") + "'";
 
-                                string requetSql = "delete from tb_LotArticle where NumeroLot =" + _numLot + " and NumeroReference =" + _numReference + " and NumeroArticle =" + _numArticle + "; ";
+                                string requetSql = "delete from tb_LotArticle where NumeroLot =" + _numLot + " and NumeroReference =" + _numRefLot + " and NumeroArticle =" + _numArticle + "; ";
                                 OleDbCommand cmd = new OleDbCommand(requetSql, Conn, _transact);
                                 cmd.ExecuteNonQuery();
 
@@ -880,9 +880,9 @@ namespace Facture_
                 {
                     if (_manip == 'I')
                     {
-                        string tp3 = "Voulez vous enregistrer cet arrivage ?";
-                        MessageBoxResult messageBoxResult3 = MessageBox.Show(tp3, "Facture+ : Nouvel arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                        if (messageBoxResult3 == MessageBoxResult.Yes)
+                        string message = "Voulez vous enregistrer cet arrivage ?";
+                        MessageBoxResult result = MessageBox.Show(message, "Facture+ : Nouvel arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        if (result == MessageBoxResult.Yes)
                         {
                             ManipArrivage(_manip);
                             MessageBox.Show(msgManip, "Facture+ : Nouvel arrivage", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -891,9 +891,9 @@ namespace Facture_
 
                     if (_manip == 'U')
                     {
-                        string tp3 = "Voulez vous valider les modifications sur cet arrivage ?";
-                        MessageBoxResult messageBoxResult3 = MessageBox.Show(tp3, "Facture+ : Modification arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                        if (messageBoxResult3 == MessageBoxResult.Yes)
+                        string message = "Voulez vous valider les modifications sur cet arrivage ?";
+                        MessageBoxResult result = MessageBox.Show(message, "Facture+ : Modification arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        if (result == MessageBoxResult.Yes)
                         {
                             ManipArrivage(_manip);
                             MessageBox.Show(msgManip, "Facture+ : Modification arrivage", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -918,9 +918,9 @@ namespace Facture_
 
         private void btSuppression_Click(object sender, RoutedEventArgs e)
         {
-            string tp3 = "Voulez vous supprimer cet arrivage ?";
-            MessageBoxResult messageBoxResult3 = MessageBox.Show(tp3, "Facture+ : Suppression arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
-            if (messageBoxResult3 == MessageBoxResult.Yes)
+            string message = "Voulez vous supprimer cet arrivage ?";
+            MessageBoxResult result = MessageBox.Show(message, "Facture+ : Suppression arrivage", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (result == MessageBoxResult.Yes)
             {
                 _manip = 'D';
                 if (tbNumeroReference.Text != "")
@@ -988,8 +988,7 @@ namespace Facture_
                     _indexAjout = _indexAjout == 0 ? 1 : _indexAjout;
                     // The cursor goes to the first column of the following row, the new-row
                     // placeholder when it is last; past the last row the error is dropped.
-                    DataGridCellInfo test = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[0]);
-                    dGItems.CurrentCell = test;
+                    dGItems.CurrentCell = new DataGridCellInfo(dGItems.Items[_indexAjout], dGItems.Columns[0]);
                     dGItems.ScrollIntoView(dGItems.Items[_indexAjout]);
                 }
             }
@@ -1032,8 +1031,8 @@ namespace Facture_
 
         private void btAjoutFournisseur_Click(object sender, RoutedEventArgs e)
         {
-            Fournisseur mesFournisseurs = new Fournisseur(_larechage, _Lutilisateur);
-            mesFournisseurs.Show();
+            Fournisseur fournisseur = new Fournisseur(_larechage, _Lutilisateur);
+            fournisseur.Show();
             this.Close();
         }
 
