@@ -9,9 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using DataGrid = System.Windows.Controls.DataGrid;
-using DataGridRow = System.Windows.Controls.DataGridRow;
-using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;
 
 namespace Facture_
 {
@@ -93,7 +90,7 @@ namespace Facture_
                 else
                 {
                     int indexCaraspecial = 0;
-                    int indexCaraspace = lenum.Length;
+                    int taillenum = lenum.Length;
 
                     foreach (char carac in lenum)
                     {
@@ -110,7 +107,7 @@ namespace Facture_
                     // non-digits, so the prefix is "CS", "009" becomes 10, formatted "000" gives
                     // "CS010". If letters come after digits, int.Parse fails and "" is returned
                     // after the message.
-                    valeur = lenum.Substring(0, indexCaraspecial) + (int.Parse(lenum.Substring(indexCaraspecial, indexCaraspace - indexCaraspecial)) + 1).ToString(number);
+                    valeur = lenum.Substring(0, indexCaraspecial) + (int.Parse(lenum.Substring(indexCaraspecial, taillenum - indexCaraspecial)) + 1).ToString(number);
                 }
             }
             catch (Exception)
@@ -164,7 +161,7 @@ namespace Facture_
                 else
                 {
                     int indexCaraspecial = 0;
-                    int indexCaraspace = lenum.Length;
+                    int taillenum = lenum.Length;
 
                     foreach (char carac in lenum)
                     {
@@ -177,7 +174,7 @@ namespace Facture_
                     {
                         number += "0";
                     }
-                    valeur = lenum.Substring(0, indexCaraspecial) + (int.Parse(lenum.Substring(indexCaraspecial, indexCaraspace - indexCaraspecial)) - 1).ToString(number);
+                    valeur = lenum.Substring(0, indexCaraspecial) + (int.Parse(lenum.Substring(indexCaraspecial, taillenum - indexCaraspecial)) - 1).ToString(number);
                 }
             }
             catch (Exception)
@@ -194,7 +191,7 @@ namespace Facture_
             {
                 if (alertLogo)
                 {
-                    imgLogo.Source = new BitmapImage(new Uri(@tblogo.Text, UriKind.RelativeOrAbsolute));
+                    imgLogo.Source = new BitmapImage(new Uri(tblogo.Text, UriKind.RelativeOrAbsolute));
                     // The logo is loaded only once. If loading fails the flag stays set, so a
                     // later call tries the path again.
                     alertLogo = false;
@@ -248,8 +245,7 @@ namespace Facture_
 
                 Conn.ConnectionString = StrConn;
                 Conn.Open();
-                // The combo is detached before the dataset is cleared so it is never bound to rows
-                // being emptied.
+                // Clearing the dataset keeps repeated loads from adding rows twice.
                 dsConsigne.Clear();
                 cbClient.ItemsSource = null;
 
@@ -281,7 +277,7 @@ namespace Facture_
         {
             try
             {
-                string test = "";
+                string dernierNum = "";
                 if (_facAuto)
                 {
                     ChargerDB();
@@ -290,8 +286,8 @@ namespace Facture_
                     // text order is the number order); tb_Consigne holds one row per line. If it
                     // is empty, the last number is "": IncrementNum shows its message and the
                     // number is left blank to be typed.
-                    test = mesConsignes.AsEnumerable().Select(num => num.Field<string>("NumeroConsigne")).OrderBy(num => num).DefaultIfEmpty("").Last();
-                    tbNumeroConsigne.Text = IncrementNum(test);
+                    dernierNum = mesConsignes.AsEnumerable().Select(num => num.Field<string>("NumeroConsigne")).OrderBy(num => num).DefaultIfEmpty("").Last();
+                    tbNumeroConsigne.Text = IncrementNum(dernierNum);
                 }
                 else { tbNumeroConsigne.Text = ""; }
                 //recupération données
@@ -439,8 +435,8 @@ namespace Facture_
                 //QUANTITE APPROVISIONNEMENT
                 foreach (DataRowView drw in dGItems.SelectedItems)
                 {
-                    nomA = (drw)["NomArticle"].ToString();
-                    QntC = (drw)["QuantiteArticle"].ToString();
+                    nomA = drw["NomArticle"].ToString();
+                    QntC = drw["QuantiteArticle"].ToString();
 
                     DataGridRow get_row = (DataGridRow)dGItems.ItemContainerGenerator.ContainerFromItem(drw);
                     le_row = dGItems.ItemContainerGenerator.IndexFromContainer(get_row);
@@ -479,10 +475,10 @@ namespace Facture_
                 // text after upper-casing. A number stored in lower case is never found.
                 var _rech = from arr in mesConsignes.AsEnumerable() where arr.Field<string>("NumeroConsigne") == numRef select arr;
 
-                cbClient.ItemsSource = _rech.AsDataView<DataRow>();
-                wPanelFournisseur.DataContext = _rech.AsDataView<DataRow>();
-                wpInfoplus.DataContext = _rech.AsDataView<DataRow>();
-                dGItems.ItemsSource = _rech.AsDataView<DataRow>();
+                cbClient.ItemsSource = _rech.AsDataView();
+                wPanelFournisseur.DataContext = _rech.AsDataView();
+                wpInfoplus.DataContext = _rech.AsDataView();
+                dGItems.ItemsSource = _rech.AsDataView();
                 dGItems.IsReadOnly = true;
                 _numReference = "";
 
@@ -513,7 +509,7 @@ namespace Facture_
                 // transaction. A single line that fails or is incomplete leaves both the deposit
                 // and the stock unchanged.
                 _transact = Conn.BeginTransaction();
-                bool TheNext = true;
+                bool ok = true;
                 string sqlQuery = "";
 
                 string numeroCMD = "'" + tbNumeroConsigne.Text.Replace("'", "''") + "'";
@@ -564,11 +560,11 @@ namespace Facture_
                             else
                             {
                                 msgManip = "La quatité du stock à consigner est obligatoire...";
-                                TheNext = false;
+                                ok = false;
                                 break;
                             }
                         }
-                        if (TheNext) msgManip = "Consigne enregistré avec succès...";
+                        if (ok) msgManip = "Consigne enregistré avec succès...";
                     }
 
                     if (laManip == 'U')
@@ -653,13 +649,13 @@ namespace Facture_
                             else
                             {
                                 msgManip = "La quatité du stock à consigner est obligatoire...";
-                                TheNext = false;
+                                ok = false;
                                 break;
                             }
                         }
 
                         //delete
-                        if (TheNext)
+                        if (ok)
                         {
                             foreach (DataRow old_l in updateTampon.AsEnumerable())
                             {
@@ -728,14 +724,14 @@ namespace Facture_
                         else
                         {
                             msgManip = "Erreur l'article: impossible de supprimer...";
-                            TheNext = false;
+                            ok = false;
                             break;
                         }
                     }
-                    if (TheNext) msgManip = "Suppression effectuée avec succès...";
+                    if (ok) msgManip = "Suppression effectuée avec succès...";
                 }
 
-                if (TheNext)
+                if (ok)
                 {
                     // Saving is disabled after a successful commit until a new deposit or an edit
                     // is started.
@@ -960,8 +956,8 @@ namespace Facture_
 
         private void btlisting_Click(object sender, RoutedEventArgs e)
         {
-            LesListings listeUser = new LesListings("o");
-            listeUser.Show();
+            LesListings listing = new LesListings("o");
+            listing.Show();
         }
 
         private void btImprimer_Click(object sender, RoutedEventArgs e)
