@@ -283,8 +283,7 @@ namespace Facture_
             {
                 if (IsNumeric(lenum))
                 {
-                    var comg = int.Parse(lenum) + 1;
-                    _resultat = comg.ToString(new string('0', lenum.Length));
+                    _resultat = (int.Parse(lenum) + 1).ToString(new string('0', lenum.Length));
                 }
                 else
                 {
@@ -1011,16 +1010,11 @@ namespace Facture_
         {
             try
             {
-                string _dp1 = _Dep1;
-                string _dp2 = _Dep2;
-                string _dp3 = _Dep3;
-                string _dp4 = _Dep4;
-
                 cbDepotFournisseur.Items.Clear();
-                cbDepotFournisseur.Items.Add(_dp1);
-                cbDepotFournisseur.Items.Add(_dp2);
-                cbDepotFournisseur.Items.Add(_dp3);
-                cbDepotFournisseur.Items.Add(_dp4);
+                cbDepotFournisseur.Items.Add(_Dep1);
+                cbDepotFournisseur.Items.Add(_Dep2);
+                cbDepotFournisseur.Items.Add(_Dep3);
+                cbDepotFournisseur.Items.Add(_Dep4);
             }
             catch (Exception)
             {
@@ -1444,9 +1438,9 @@ namespace Facture_
 
         private void dpDatePremption_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime? _DateApp = dpDatePeremption.SelectedDate;
+            DateTime? _DatePer = dpDatePeremption.SelectedDate;
             DateTime? _DateFab = dpDateFabrication.SelectedDate;
-            if (_DateApp < _DateFab && _DateApp.HasValue && _DateFab.HasValue)
+            if (_DatePer < _DateFab && _DatePer.HasValue && _DateFab.HasValue)
             {
                 MessageBox.Show("La date de péremption doit forcement être supérieur ou égale à la date de fabrication...", "Facture+ : Avertissement date", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
@@ -1454,9 +1448,9 @@ namespace Facture_
 
         private void dpDateFabrication_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime? _DateApp = dpDatePeremption.SelectedDate;
+            DateTime? _DatePer = dpDatePeremption.SelectedDate;
             DateTime? _DateFab = dpDateFabrication.SelectedDate;
-            if (_DateApp < _DateFab && _DateApp.HasValue && _DateFab.HasValue)
+            if (_DatePer < _DateFab && _DatePer.HasValue && _DateFab.HasValue)
             {
                 MessageBox.Show("La date de fabrication doit forcement être inférieur ou égale à la date de péremption...", "Facture+ : Avertissement date", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
