@@ -8,8 +8,6 @@ using System.Data.OleDb;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Documents;
-using DataGridRow = System.Windows.Controls.DataGridRow;
-using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;
 
 namespace Facture_
 {
@@ -427,16 +425,16 @@ namespace Facture_
                 string _aqui = cbAcquereur.Text;
                 cbAcquereur.ItemsSource = mesAcquereur.AsDataView();
                 cbAcquereur.DisplayMemberPath = "Acquereur";
-                int idClvst = 0;
+                int indexAcquereur = 0;
                 foreach (DataRow dr in mesAcquereur.AsEnumerable())
                 {
                     if (dr["Acquereur"].ToString() == _aqui)
                     {
                         break;
                     }
-                    idClvst++;
+                    indexAcquereur++;
                 }
-                cbAcquereur.SelectedIndex = idClvst;
+                cbAcquereur.SelectedIndex = indexAcquereur;
                 _manip = 'U';
                 manip = true;
                 NumLignF = 0;
@@ -506,13 +504,13 @@ namespace Facture_
                     string _dateSrt = "'" + dpDateSortie.Text + "'";
                     string _dateLivr = "'" + dpDateLivraison.Text + "'";
                     _dateLivr = (_dateLivr != "''") ? _dateLivr : "null";
-                    string _obssSrt = "'" + tbBonCMD.Text.Replace("'", "''") + "'";
+                    string _refCmdSrt = "'" + tbBonCMD.Text.Replace("'", "''") + "'";
                     string _chauSrt = "'" + tbChargerLogistique.Text.Replace("'", "''") + "'";
-                    string _crediSrt = "'" + tbObservation.Text.Replace("'", "''") + "'";
+                    string _obsSrt = "'" + tbObservation.Text.Replace("'", "''") + "'";
 
                     if (laManip == 'I')
                     {
-                        cmd = "insert into tb_SortieStock (NumeroSortie, NumeroAcquereur, Acquereur, DateSortie, DateLivraison, RefBonCmd, ChargerLogistique, Observation) values (" + numSrt + "," + _numCli + "," + _clieSrt + "," + _dateSrt + "," + _dateLivr + "," + _obssSrt + "," + _chauSrt + "," + _crediSrt + ");";
+                        cmd = "insert into tb_SortieStock (NumeroSortie, NumeroAcquereur, Acquereur, DateSortie, DateLivraison, RefBonCmd, ChargerLogistique, Observation) values (" + numSrt + "," + _numCli + "," + _clieSrt + "," + _dateSrt + "," + _dateLivr + "," + _refCmdSrt + "," + _chauSrt + "," + _obsSrt + ");";
                         _larechage--;
 
                         string cmdup = "update _ set Credit =" + _larechage + " where NumControle ='galdevel'";
@@ -538,7 +536,7 @@ namespace Facture_
 
                     if (laManip == 'U')
                     {
-                        cmd = "update tb_SortieStock set NumeroSortie=" + numSrt + ", NumeroAcquereur=" + _numCli + ", Acquereur=" + _clieSrt + ", DateSortie=" + _dateSrt + ", DateLivraison=" + _dateLivr + ", RefBonCmd=" + _obssSrt + ", ChargerLogistique=" + _chauSrt + ", Observation=" + _crediSrt + " where NumeroSortie=" + refSrt + "; ";
+                        cmd = "update tb_SortieStock set NumeroSortie=" + numSrt + ", NumeroAcquereur=" + _numCli + ", Acquereur=" + _clieSrt + ", DateSortie=" + _dateSrt + ", DateLivraison=" + _dateLivr + ", RefBonCmd=" + _refCmdSrt + ", ChargerLogistique=" + _chauSrt + ", Observation=" + _obsSrt + " where NumeroSortie=" + refSrt + "; ";
                     }
                 }
                 if (laManip == 'D')
@@ -696,16 +694,16 @@ namespace Facture_
                     {
                         foreach (DataRow dr in updateTampon.AsEnumerable())
                         {
-                            bool isFound = true;
+                            bool estSupprimee = true;
                             foreach (DataRow dr1 in newLigneSortie.AsEnumerable())
                             {
                                 if (dr1["NumControle"].ToString() == dr["NumControle"].ToString() && dr1["NomArticle"].ToString() == dr["NomArticle"].ToString())
                                 {
-                                    isFound = false; break;
+                                    estSupprimee = false; break;
                                 }
                             }
 
-                            if (isFound)
+                            if (estSupprimee)
                             {
                                 string Clef = dr["NumControle"].ToString();
                                 string codeA = "'" + dr["NumeroLigne"].ToString().Replace("'", "''") + "'";
@@ -1063,8 +1061,7 @@ namespace Facture_
                     MessageBoxResult res = MessageBox.Show(mess, "Facture+ : Impression sortie", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (res == MessageBoxResult.Yes)
                     {
-                        bool? isPrint = m_PrintDialog.ShowDialog();
-                        if (isPrint.GetValueOrDefault() == true)
+                        if (m_PrintDialog.ShowDialog() == true)
                         {
                             FlowDocument _fd = documentImpression(true);
                             _fd.Name = "SortieImprime";
@@ -1136,7 +1133,7 @@ namespace Facture_
                     flowDoc.ColumnWidth = 840;
                     flowDoc.Background = System.Windows.Media.Brushes.White;
 
-                    int pagineP = 0, parcourt = 0, refeFaP = nbrePG, noTableauP = 0, limite = 20; bool Adrex12 = false;
+                    int pagineP = 0, parcourt = 0, refeFaP = nbrePG, noTableauP = 0, limite = 20; bool avecPrix = false;
                     while (refeFaP > 0)
                     {
                         refeFaP += pagineP;
@@ -1243,7 +1240,7 @@ namespace Facture_
 
                         string text2 = lbAdresse.Content.ToString().ToUpper();
 
-                        if (Adrex12 && text2.Length > 47)
+                        if (avecPrix && text2.Length > 47)
                         {
                             gre--;
                         }
@@ -1316,14 +1313,12 @@ namespace Facture_
                         nomcli.FontSize = 16;
                         nomcli.Foreground = System.Windows.Media.Brushes.Black;
 
-                        string addClicl = addre1;
-
-                        if (Adrex12 && addClicl.Length > 51)
+                        if (avecPrix && addre1.Length > 51)
                         {
                             gre--;
                         }
 
-                        Paragraph adclient = new Paragraph(new Run(addClicl));
+                        Paragraph adclient = new Paragraph(new Run(addre1));
                         Paragraph telclient = new Paragraph(new Run(addre2));
                         string texd = (dpDateLivraison.Text != "") ? dpDateLivraison.Text : dpDateSortie.Text;
                         Paragraph toclient = new Paragraph(new Run("Date de livraison : " + texd));
@@ -1367,16 +1362,16 @@ namespace Facture_
 
                         Paragraph n = new Paragraph(new Run(" N°"));
                         Paragraph d = new Paragraph(new Run("Désignation"));
-                        string text0 = Adrex12 ? "Prix unitaire" : "Numéro lot";
+                        string text0 = avecPrix ? "Prix unitaire" : "Numéro lot";
 
                         Paragraph c = new Paragraph(new Run(text0));
                         c.TextAlignment = TextAlignment.Right;
                         Paragraph q = new Paragraph(new Run("Quantité"));
                         q.TextAlignment = TextAlignment.Center;
-                        string textFab = Adrex12 ? "Remise" : "Date fab.";
+                        string textFab = avecPrix ? "Remise" : "Date fab.";
                         Paragraph r = new Paragraph(new Run(textFab));
                         r.TextAlignment = TextAlignment.Center;
-                        string textPer = Adrex12 ? "Total " : "Péremption ";
+                        string textPer = avecPrix ? "Total " : "Péremption ";
                         Paragraph uti = new Paragraph(new Run(textPer));
                         uti.TextAlignment = TextAlignment.Right;
 
@@ -1432,7 +1427,7 @@ namespace Facture_
                             noTableauP = (gre < 16) ? parcourt : 0;
                             noTableauP = (gre < 15 && parcourt > 0) ? parcourt + 1 : noTableauP;
 
-                            int indice = Adrex12 ? nbrePG - refeFaP + noTableauP : nbrePG - refeFaP;
+                            int indice = avecPrix ? nbrePG - refeFaP + noTableauP : nbrePG - refeFaP;
 
                             string n1, d1, pu1, qt1, remise1, total1; n1 = ""; d1 = ""; pu1 = ""; qt1 = ""; remise1 = ""; total1 = "";
                             if (drvd[indice] != null)
@@ -1447,13 +1442,13 @@ namespace Facture_
                                 d1 = retour > 50 ? d1.Substring(0, 50) : d1;
                                 n1 = (indice + 1).ToString();
 
-                                pu1 = Adrex12 ? _artl[indice] : _lotA[indice];
+                                pu1 = avecPrix ? _artl[indice] : _lotA[indice];
                                 pu1 = pu1 == "lot-unique" ? "" : pu1;
                                 qt1 = drQ[indice];
                                 remise1 = drQA[indice];
                                 remise1 = (remise1 != "" && remise1 != "0") ? remise1 + "%" : "";
-                                remise1 = Adrex12 ? remise1 : _DtFA[indice];
-                                total1 = Adrex12 ? drQC[indice] : _DtPA[indice];
+                                remise1 = avecPrix ? remise1 : _DtFA[indice];
+                                total1 = avecPrix ? drQC[indice] : _DtPA[indice];
 
                             }
 
