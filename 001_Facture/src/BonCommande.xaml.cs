@@ -355,7 +355,8 @@ namespace Facture_
                     ChargerDB();
                     // Takes the order with the highest NumControle, i.e. the last one inserted,
                     // not the highest order number. On an empty tb_BonCommande no row matches, the
-                    // last number stays "" and IncrementNum leaves the number blank to be typed.
+                    // last number stays "" and IncrementNum shows its message and leaves the number
+                    // blank to be typed.
                     var benumm = mesBonCmd.AsEnumerable().Select(num => num.Field<int>("NumControle")).DefaultIfEmpty().Max();
                     var benum = from d in mesBonCmd.AsEnumerable() where d.Field<int>("NumControle") == benumm select new { NumBonCmd = d.Field<string>("NumeroBonCmd") };
                     foreach (var item2 in benum)
@@ -651,7 +652,7 @@ namespace Facture_
         {
             try
             {
-                bool invalidPrc = true;
+                bool lignesValides = true;
 
                 //sauvegardes tableau de modif
                 if (laManip == 'I')
@@ -688,7 +689,7 @@ namespace Facture_
                         else
                         {
                             msgManip = "La quatité du stock à commander est obligatoire...";
-                            invalidPrc = false;
+                            lignesValides = false;
                             break;
                         }
                     }
@@ -706,7 +707,7 @@ namespace Facture_
                         // deleted in the grid. Reading their fields would otherwise throw
                         // DeletedRowInaccessibleException. Those deletions are found further down
                         // by comparing with updateTampon, the lines as loaded.
-                        bool supprOk = false;
+                        bool ligneExistante = false;
                         string argNom = r2["NomArticle"].ToString();
                         string argNum = _article.QuelNum(argNom);
                         // Same comma-to-point step as for inserts, so NombreSql reads "2,5" as
@@ -719,7 +720,7 @@ namespace Facture_
                                 string AnumLigne = "";
                                 string AnumFact = "";
 
-                                if (!supprOk)
+                                if (!ligneExistante)
                                 {
                                     foreach (DataRow r5 in updateTampon.AsEnumerable())
                                     {
@@ -728,7 +729,7 @@ namespace Facture_
                                         // grid have an empty NumControle, so they are inserted. A
                                         // line whose article was changed is inserted anew, and its
                                         // old row is deleted by the pass below.
-                                        if (r5["NumControle"].ToString() == r2["NumControle"].ToString() && r5["NomArticle"].ToString() == r2["NomArticle"].ToString()) { Acum = r5["NumControle"].ToString(); AnumLigne = r5["NumeroLigne"].ToString(); AnumFact = r5["NumeroBonCmd"].ToString(); supprOk = true; break; }
+                                        if (r5["NumControle"].ToString() == r2["NumControle"].ToString() && r5["NomArticle"].ToString() == r2["NomArticle"].ToString()) { Acum = r5["NumControle"].ToString(); AnumLigne = r5["NumeroLigne"].ToString(); AnumFact = r5["NumeroBonCmd"].ToString(); ligneExistante = true; break; }
 
                                     }
 
@@ -743,7 +744,7 @@ namespace Facture_
                                 argQ = NombreSql(argQ);
 
                                 //Ligne existante : mise à jour, sinon insertion
-                                if (supprOk)
+                                if (ligneExistante)
                                 {
                                    
                                     string bonnNum = "'" + AnumFact.Replace("'", "''") + "'";
@@ -767,7 +768,7 @@ namespace Facture_
                             else
                             {
                                 msgManip = "La quatité du stock réel est obligatoire...";
-                                invalidPrc = false;
+                                lignesValides = false;
                                 break;
                             }
 
@@ -775,7 +776,7 @@ namespace Facture_
 
                     }
                     //traitement des suppressions de lignes si besoin 
-                    if (invalidPrc)
+                    if (lignesValides)
                     {
 
                         // Every loaded line with no match left in the grid is deleted from
@@ -817,7 +818,7 @@ namespace Facture_
                 }
 
                 //Fermer la transaction 
-                if (invalidPrc)
+                if (lignesValides)
                 {
                     // The header statement from ManipBonCmd runs in the same transaction. A single
                     // rejected line therefore also undoes the header insert or update.
@@ -1071,7 +1072,7 @@ namespace Facture_
         {
             PrintDialog printDlg = new PrintDialog();
             // ShowDialog returns a nullable bool, and a null result counts as cancel.
-            if ((bool)printDlg.ShowDialog().GetValueOrDefault())
+            if (printDlg.ShowDialog().GetValueOrDefault())
             {
                 FlowDocument doc = documentImpression(true);
                 doc.Name = "BonImprime";
@@ -1296,7 +1297,7 @@ namespace Facture_
                         finTab10.FontWeight = FontWeights.UltraLight;  finTab10.FontSize = 25;
                         finTab10.TextAlignment = TextAlignment.Center; finTab10.Foreground = System.Windows.Media.Brushes.CadetBlue;
                         tr.Rows[1].Cells.Add(finTab10);
-                        string p9a = "BON DE COMMANDE"; Paragraph finTab11 = new Paragraph(new Run(p9a));finTab11.FontSize = 40;
+                        Paragraph finTab11 = new Paragraph(new Run("BON DE COMMANDE"));finTab11.FontSize = 40;
                         Paragraph finTab12 = new Paragraph(new Run("N° : " + tbNumeroBonCmd.Text));
                         finTab10.Blocks.Add(finTab11); finTab10.Blocks.Add(finTab12); finTab10.Blocks.Add(p4);
 
@@ -1341,18 +1342,15 @@ namespace Facture_
                         Paragraph p1p = new Paragraph(new Run(" N°"));
                         Paragraph p2d = new Paragraph(new Run("Désignation"));
 
-                        string p3d = "Prix unitaire";
-                        Paragraph p3delim = new Paragraph(new Run(p3d)); p3delim.TextAlignment = TextAlignment.Right;
+                        Paragraph p3delim = new Paragraph(new Run("Prix unitaire")); p3delim.TextAlignment = TextAlignment.Right;
 
                         Paragraph p4d = new Paragraph(new Run("Quantité"));
                         p4d.TextAlignment = TextAlignment.Center;
 
-                        string p7d = "";
-                        Paragraph p5d = new Paragraph(new Run(p7d));
+                        Paragraph p5d = new Paragraph(new Run(""));
                         p5d.TextAlignment = TextAlignment.Center;
 
-                        string p2d2 = "Total"; 
-                        Paragraph p2e = new Paragraph(new Run(p2d2));
+                        Paragraph p2e = new Paragraph(new Run("Total"));
                         p2e.TextAlignment = TextAlignment.Right;
 
                         tdCod.Blocks.Add(p1p); tdno.Blocks.Add(p2d); tdde.Blocks.Add(p3delim);
@@ -1399,7 +1397,6 @@ namespace Facture_
                                 deb = (nc + 1).ToString();
                                 prPunit = prixUnitaires[nc];
                                 colP = Quantites[nc];
-                                vTVA = "";
                                 totP = produitTotals[nc];
                                 // Quantities are summed with double.Parse in the current culture,
                                 // the culture colP was written in, so "1,5" counts as 1.5.
