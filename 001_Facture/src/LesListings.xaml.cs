@@ -600,7 +600,7 @@ namespace Facture_
                 // Rows are ordered by "Gestionnaire" so that each manager's products are adjacent.
                 // The subtotal logic below depends on this order. The column must hold strings for
                 // Field<string>.
-                var _fibiStk = from _lst in mesListing.AsEnumerable()
+                var _lignesStock = from _lst in mesListing.AsEnumerable()
                                orderby _lst.Field<string>("Gestionnaire")
                                select _lst;
                 flow.Name = "flowDoc";
@@ -720,8 +720,7 @@ namespace Facture_
 
                 Paragraph cellOne2p = new Paragraph(new Run(""));
                 Paragraph cellOne2p1 = new Paragraph(new Run(""));
-                string _strLe = "Le ";
-                Paragraph cellOne2p2 = new Paragraph(new Run(_strLe + DateTime.Today.ToString("dd/MM/yyyy")));
+                Paragraph cellOne2p2 = new Paragraph(new Run("Le " + DateTime.Today.ToString("dd/MM/yyyy")));
                 Paragraph cellOne2p3 = new Paragraph(new Run("----------------"));
                 Paragraph cellOne2p4 = new Paragraph(new Run("Par Facture+ 1.3"));
                 cellOne2p4.Foreground = Brushes.LightBlue;
@@ -749,7 +748,6 @@ namespace Facture_
                 cellOne2pc.Blocks.Add(cellOne2pc1);
                 cellOne2pc.Blocks.Add(cellOne2pc2);
 
-                TableCell RowOnecellfour = new TableCell();
 
                 TableCell cellOne4 = new TableCell();
                 cellOne4.TextAlignment = TextAlignment.Right;
@@ -849,7 +847,7 @@ namespace Facture_
                 int _num = 0; double _totalGeneral = 0, _total = 0;
                 string _grupPro = "", _xgroupPro = "";
                 bool _issousTotal = false;
-                foreach (DataRow dr_art in _fibiStk)
+                foreach (DataRow dr_art in _lignesStock)
                 {
                     _grupPro = dr_art["Gestionnaire"].ToString();
                     // _i is 0 only on the first row, which seeds the current group, so the first
@@ -1031,7 +1029,7 @@ namespace Facture_
             try
             {
                 #region données
-                var _fibiStk = from _lst in mesListing.AsEnumerable()
+                var _lignesStock = from _lst in mesListing.AsEnumerable()
                                orderby _lst.Field<string>("Gestionnaire")
                                select _lst;
                 flow.Name = "flowDoc";
@@ -1141,8 +1139,7 @@ namespace Facture_
 
                 Paragraph cellOne2p = new Paragraph(new Run(""));
                 Paragraph cellOne2p1 = new Paragraph(new Run(""));
-                string _strLe = "Le ";
-                Paragraph cellOne2p2 = new Paragraph(new Run(_strLe + DateTime.Today.ToString("dd/MM/yyyy")));
+                Paragraph cellOne2p2 = new Paragraph(new Run("Le " + DateTime.Today.ToString("dd/MM/yyyy")));
                 Paragraph cellOne2p3 = new Paragraph(new Run("----------------"));
                 Paragraph cellOne2p4 = new Paragraph(new Run("Par Facture+ 1.3"));
                 cellOne2p4.Foreground = Brushes.LightBlue;
@@ -1170,7 +1167,6 @@ namespace Facture_
                 cellOne2pc.Blocks.Add(cellOne2pc1);
                 cellOne2pc.Blocks.Add(cellOne2pc2);
 
-                TableCell RowOnecellfour = new TableCell();
 
                 TableCell cellOne4 = new TableCell();
                 cellOne4.TextAlignment = TextAlignment.Right;
@@ -1271,7 +1267,7 @@ namespace Facture_
                 int _num = 0; double _totalGeneral = 0, _total = 0;
                 string _grupPro = "", _xgroupPro = "";
                 bool _issousTotal = false;
-                foreach (DataRow dr_art in _fibiStk)
+                foreach (DataRow dr_art in _lignesStock)
                 {
                     _grupPro = dr_art["Gestionnaire"].ToString();
                     _xgroupPro = _i == 0 ? _grupPro : _xgroupPro;
