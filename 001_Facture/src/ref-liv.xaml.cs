@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Facture_
 {
     /// <summary>
-    /// Logique d'interaction pour ref_liv.xaml
+    /// Logique d'interaction pour ref-liv.xaml
     /// </summary>
     public partial class Ref_Liv : Window
     {
