@@ -158,7 +158,7 @@ namespace Facture_
 			}
 
 		}
-		public void ManipEmploye(Char laManip)
+		public bool ManipEmploye(Char laManip)
 		{
 			try
 			{
@@ -222,12 +222,14 @@ namespace Facture_
 				Mytransaction.Commit();
 				if (laManip == 'U' && empCourant != null) empCourant.Row.AcceptChanges();
 				Conn.Close();
+				return true;
 			}
 			catch (Exception)
 			{
 				Conn.Close();
 				smgerreur0 = "Cela peut arriver si un type de données n'est pas correct... ou si vous tenter d'outre-passer vos privilèges";
 				MessageBox.Show("Erreur survenue lors de la connexion à la base de données. \nVérifiez si elle n'est pas ouverte ailleurs ou un accès concurrentiel réseau", "Facture+ : Connexion à la base", MessageBoxButton.OK, MessageBoxImage.Hand);
+				return false;
 			}
 		}
 		public Boolean IsNumeric(String leString)
@@ -418,8 +420,7 @@ namespace Facture_
 				}
 				else
 				{
-					ManipExercice('I');
-					codeModif = "";
+					if (ManipExercice('I')) codeModif = "";
 					MessageBox.Show(smgerreur, "Facture+ : Données comptables", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 				}
 			}
@@ -467,8 +468,7 @@ namespace Facture_
 				}
 				else
 				{
-					ManipEmploye('I');
-					codeModif = "";
+					if (ManipEmploye('I')) codeModif = "";
 					MessageBox.Show(smgerreur0, "Facture+ : Privilèges users", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 				}
 			}
