@@ -1000,7 +1000,7 @@ namespace Facture_
 
         private void tbQuantiteTransfert_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.Return)
+            if (e.Key == System.Windows.Input.Key.Return && btTransfert.IsEnabled)
             {
                 btTransfert_Click(sender, e);
             }
