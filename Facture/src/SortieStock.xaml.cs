@@ -552,10 +552,10 @@ namespace Facture_
                 OleDbCommand _Ligne = new OleDbCommand(cmd, Conn, _transact);
                 _Ligne.ExecuteNonQuery();
 
-                MiseAJourQuantite(laManip);
+                bool valide = MiseAJourQuantite(laManip);
 
                 Conn.Close();
-                _numReference = ""; manip = false;
+                if (valide) { _numReference = ""; manip = false; }
             }
             catch (Exception ex)
             {
@@ -565,7 +565,7 @@ namespace Facture_
             }
         }
 
-        public void MiseAJourQuantite(char laManip)
+        public bool MiseAJourQuantite(char laManip)
         {
             bool continuer;
             try
@@ -760,12 +760,14 @@ namespace Facture_
                 {
                     _transact.Rollback();
                 }
+                return continuer;
             }
             catch (Exception ex)
             {
                 _transact.Rollback();
                 msgManip = "Cela peut arriver si un type de données n'est pas correct ou que les références de la sortie existent déjà. Vérifiez vos données et réessayez…";
                 MessageBox.Show(ex.Message, "Facture+ : Mise à jour stock", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
             }
         }
 
