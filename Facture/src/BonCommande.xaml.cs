@@ -1390,9 +1390,8 @@ namespace Facture_
                             {
                                 if(j %2 == 0) { tr3.Rows[j].Background = System.Windows.Media.Brushes.LightBlue; }
                                 a = artNoms[nc];
-                                int ndeb = a.Length;
                                 a = a.Replace(" :", "");
-                                a = (ndeb > 50) ? a.Substring(0, 50) : a;
+                                a = (a.Length > 50) ? a.Substring(0, 50) : a;
                                 ligneP = a;
                                 deb = (nc + 1).ToString();
                                 prPunit = prixUnitaires[nc];

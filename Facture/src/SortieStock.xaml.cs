@@ -1439,9 +1439,8 @@ namespace Facture_
                                     tableL.RowGroups[0].Rows[i].Background = System.Windows.Media.Brushes.LightBlue;
                                 }
                                 d1 = drvd[indice];
-                                int retour = d1.Length;
                                 d1 = d1.Replace(" :", "");
-                                d1 = retour > 50 ? d1.Substring(0, 50) : d1;
+                                d1 = d1.Length > 50 ? d1.Substring(0, 50) : d1;
                                 n1 = (indice + 1).ToString();
 
                                 pu1 = avecPrix ? _artl[indice] : _lotA[indice];
