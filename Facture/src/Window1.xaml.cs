@@ -3598,7 +3598,8 @@ namespace Facture_
                         {
                             lesNumAL[j] = dr["NumeroLot"].ToString();
                             // Quel_Peremp returns the manufacture and expiry dates separated by
-                            // '|'. "--" means no date; otherwise the first 10 characters are kept.
+                            // '|', "--|--" for an article no longer in the list. "--" means no date;
+                            // otherwise the first 10 characters are kept.
                             string[] cDate = _article.Quel_Peremp(dr["NomArticle"].ToString()).Split('|');
                             string cr = cDate[0] != "--" ? cDate[0].Substring(0, 10) : "";
                             string per = cDate[1] != "--" ? cDate[1].Substring(0, 10) : "";

@@ -196,7 +196,7 @@ namespace Facture_
 
         public string Quel_Peremp(string _lArticle)
         {
-            string s = "";
+            string s = "--|--";
             try
             {
                 for (int i = 0; i < _Data.GetLength(0); i++)
