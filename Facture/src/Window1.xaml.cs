@@ -607,24 +607,25 @@ namespace Facture_
         }
         public string Arreterfacture(string lemArrt)
         {
-            // Builds the amount-in-words line: the integer part in words, then "virgule" and the
-            // decimal digits read as one integer, then the currency and "TTC". With two decimals
+            // Builds the amount-in-words line: the integer part in words, then "virgule", a "zero"
+            // for each leading zero of the decimals and the rest read as one integer, then the
+            // currency and "TTC". The amount is first rounded to the shown decimals. With two decimals
             // and a CFA currency, 1234.5 reads "mille deux cent trente quatre virgule cinquante
             // francs CFA TTC". Any parse failure returns an empty string.
             string leArret = "";
             try
             {
-                double lemntant = double.Parse(lemArrt);
+                double lemntant = Math.Round(double.Parse(lemArrt), _decimal);
                 // With no decimals the amount is rounded; Math.Round rounds halves to even, so
                 // 12.5 gives 12. With decimals the integer part is truncated and the fraction is
                 // spelled separately.
                 long leMntEntier = (_decimal <= 0) ? Convert.ToInt64(Math.Round(lemntant)) : (long)lemntant;
                 // The fraction is scaled by 10^_decimal and rounded to an integer. For 1234.5 with
                 // two decimals that is 123450 − 123400 = 50. A fraction of 0.05 gives 5 and reads
-                // "virgule cinq".
+                // "virgule zero cinq".
                 double leReste = ((lemntant * Math.Pow(10, _decimal)) - (leMntEntier * Math.Pow(10, _decimal)));
                 int leReste1 = (int)Math.Round(leReste);
-                string montantCfv = leReste1 > 0 && _decimal > 0 ? " virgule " + MontantLettre(leReste1.ToString()) : "";
+                string montantCfv = leReste1 > 0 && _decimal > 0 ? " virgule " + string.Concat(Enumerable.Repeat("zero ", _decimal - leReste1.ToString().Length)) + MontantLettre(leReste1.ToString()) : "";
                 string montantC = MontantLettre(leMntEntier.ToString());
                 // An integer part of 0 spells as empty, so "zero " takes its place.
                 montantC = montantC != ""? montantC : "zero ";
